@@ -1,0 +1,12 @@
+using UnityEngine;
+[System.Serializable]
+public class FontMetaData : BundleMetaData
+{
+	/// <summary>
+	/// Prefix used in this type's bundle and meta asset names.
+	/// </summary>
+	public override string GetTypePrefix()
+	{
+		return "Fonts_";
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MusicDataBase : ScriptableObject
+{
+    public MusicData mDataBase;
+}
