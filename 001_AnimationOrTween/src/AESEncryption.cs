@@ -49,7 +49,7 @@ internal class AESEncryption
                 s.CreateDecryptor(),
                                CryptoStreamMode.Read
             );
-            cs.Read(r1, 0, r1.Length);
+            cs.ReadAtLeast(r1, r1.Length, false);
 
             cs.Close();
             ms.Close();

@@ -229,7 +229,7 @@ public class CharUpgradeUI : MonoBehaviour {
     void SMSPayMessageEvent(SMSPayResult result)
     {
         IsListenShortLendPayResult(false);
-        if (result == SMSPayResult.PAY_SUCCEED)
+        if (result == SMSPayResult.SHORTLEND_OK)
         {
             if (mUseShortPayType == UseShortPayType.USE_ALL_UP)
             {

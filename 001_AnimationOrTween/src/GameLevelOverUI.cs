@@ -257,7 +257,7 @@ public class GameLevelOverUI : MonoBehaviour
         int iWidth = 103;
         // Normal mode reads its task ids from the mission config, and the other modes read them
         // from the weekly battle reward data.
-        if (Master.Instance().CurGameMode == Master.AppGameMode.Normal)
+        if (Master.Instance().CurGameMode == GameMode.GAME_MODE_STAGE)
         {
             //配置表里的数量，非玩家到达了第几区域
             if (iPassTaskCount == 0)

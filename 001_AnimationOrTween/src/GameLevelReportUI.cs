@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using EStatGetWay = StatisticManager.EStatGetWay;
-using EStatPage = StatisticManager.EStatPage;
 
 /// <summary>
 /// Results screen for a finished run. InitData must run before Start, because Start only displays

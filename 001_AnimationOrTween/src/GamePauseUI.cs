@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using EStatPage = StatisticManager.EStatPage;
 
 /// <summary>
 /// Pause overlay. It freezes time and finger input while open. Resume runs a 3 second countdown and

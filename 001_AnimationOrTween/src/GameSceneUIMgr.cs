@@ -336,7 +336,7 @@ public class GameSceneUIMgr : MonoBehaviour
             // Which report prefab is used depends on the game mode. Both are stored in
             // mGameReportUI, so only one report exists at a time and GetGameReportUI returns
             // whichever was loaded.
-            if (Master.Instance().CurGameMode == GameModeType.MASTER_GAME_MODE_ACTIVE)
+            if (Master.Instance().CurGameMode == GameMode.GAME_MODE_STAGE)
             {
                 StopCoroutine("DelayOpenLevelReportUI");
                 StartCoroutine("DelayOpenLevelReportUI");

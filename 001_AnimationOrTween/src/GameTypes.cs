@@ -150,6 +150,7 @@ public enum GameMode
 {
     GAME_MODE_STAGE = 0,
     GAME_MODE_WEEK,
+    GAME_MODE_GUIDE,
 };
 
 public enum GuideStepType
@@ -229,7 +230,6 @@ public delegate void OnFingerHandle(FingerGestures.SwipeDirection dir);
 public delegate void OnLeaveViewport();
 public delegate void OnPrompt();
 public delegate void OnRelived();
-public delegate void OnRoadLoaded(int iRoadID, string strUserParam);
 public delegate void OnRoadPrepared(Transform firstRoad);
 public delegate void OnTerminate();
 public delegate void OnTerminateFinished();
@@ -352,4 +352,11 @@ public enum SkillType
     SKILL_SPURT,
 };
 
-public delegate void UnLockFlushUIEventHandle();
+
+/// <summary>
+/// Argument of ActionController.Relive: 0 revives in place with full life, paid in diamonds.
+/// </summary>
+public enum EReviveType
+{
+    eRT_Diamond = 0,
+};

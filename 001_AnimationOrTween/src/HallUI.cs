@@ -728,7 +728,7 @@ public class HallUI : MonoBehaviour
         // The handler detaches on every result, success or failure, so each payment attempt gets
         // one answer at most.
         IsListenShortLendPayResult(false);
-        if (result == SMSPayResult.OK)
+        if (result == SMSPayResult.SHORTLEND_OK)
         {
             Master.Instance().GetRoleList().UnLockRole(mSmsUnlockRoleID);
             ShowRoleMessage();

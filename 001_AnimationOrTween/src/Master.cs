@@ -499,7 +499,7 @@ public class Master : MonoBehaviour
         }
         // The selection wraps around: left from the first role goes to the last, and right from
         // the last goes to the first.
-        if (direction == SelectType.Left)
+        if (direction == SelectType.SELECT_LEFT)
         {
             if (index != 0)
                 --index;
@@ -556,7 +556,7 @@ public class Master : MonoBehaviour
         // The task progress is rebuilt from the mission ID by the current mode: PVE uses InitData,
         // and any other mode uses WeekBattleInitData.
         set { m_TempQuality.iCurMissionID = value; 
-            if(m_TempQuality.emGameMode == GameMode.PVE)
+            if(m_TempQuality.emGameMode == GameMode.GAME_MODE_STAGE)
             {
                 m_TempQuality.mTaskProgress.InitData(value);
             }

@@ -48,7 +48,7 @@ public class Package
         if(m_ItemList.ContainsKey(nID))
         {
             //可堆叠
-            if (m_ItemList [nID].EType <= EItemType.IT_ITEM_CUT_COST)
+            if (m_ItemList [nID].EType <= EItemType.IT_MONEY_PRICE)
             {
                 return true;
             }
@@ -68,7 +68,7 @@ public class Package
             TemplateData itemTemplateData = ItemMgr.Instance().GetItemTemplateData(nID);
             if (null != itemTemplateData)
             {
-                if (itemTemplateData.m_EType <= EItemType.IT_ITEM_CUT_COST)
+                if (itemTemplateData.m_EType <= EItemType.IT_MONEY_PRICE)
                 {
                     return true;
                 }
@@ -266,7 +266,7 @@ public class Package
                 tmpitem.UID = itemNode.iID;
                 tmpitem.EType = item_template.m_EType;
                 //不占背包格子的道具位置默认给-1
-                if (tmpitem.EType <= EItemType.IT_ITEM_CUT_COST)
+                if (tmpitem.EType <= EItemType.IT_MONEY_PRICE)
                 {
                     tmpitem.Location = -1;
                 }

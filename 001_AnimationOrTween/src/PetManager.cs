@@ -223,7 +223,7 @@ public class PetManager : MonoBehaviour
     public int GetPetAddLife(int petId)
     {
         PetData petData = GetPetData(petId);
-        if (petData != null && petData.m_eSkillType == EPetSkillType.AddLifeOne)
+        if (petData != null && petData.m_eSkillType == EPetSkillType.AddOneLife)
         {
             return petData.m_nSkillNum;
         }

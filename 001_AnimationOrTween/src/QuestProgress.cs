@@ -54,6 +54,15 @@ public class QuestProgress
         get { return m_randDoing; }
     }
 
+    /// <summary>
+    /// The nState a quest node is drawn for (0 cancelled, 1 in progress, 2 done). QuestNode shows
+    /// the claim button for every state but eAllFinish, so eAllFinish is the in-progress value.
+    /// </summary>
+    public enum QuestNodeState
+    {
+        eAllFinish = 1,
+    }
+
     //显示排序用的
     public class QuestShowInfo
     {
@@ -895,7 +904,7 @@ public class QuestProgress
     }
 
     //任务完成任务接口
-    public void CompleteQuest(QuestManager.QuestType nType, int value_1,int value_2)
+    public void CompleteQuest(QuestManager.QuestType nType, int value_1,int value_2 = 0)
     {
         // Set when any quest changes, so the lobby is refreshed once at the end rather than per
         // quest.

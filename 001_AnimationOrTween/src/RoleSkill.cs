@@ -108,7 +108,7 @@ public class RoleSkill
                 return false;
             }
 
-            if (mDataCfg.mSkillFunction == SkillFunction.SKILL_FUNCTION_ONCE)
+            if (mDataCfg.mSkillFunction == SkillFunction.SKILL_FUNCTION_ONE)
             {
                 // A once-only skill is blocked after one use; the count grows through
                 // UpdateSkillUsingCount.

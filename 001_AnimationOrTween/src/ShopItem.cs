@@ -346,7 +346,7 @@ public class ShopItem : MonoBehaviour
     void SMSPayMessageEvent(SMSPayResult result)
     {
         IsListenShortLendPayResult(false);
-        if (result == SMSPayResult.Success)
+        if (result == SMSPayResult.SHORTLEND_OK)
         {
             Master.Instance().GetPackage().UpdateItemCount(m_ShopInfoList[0].nID, m_ShopInfoList[0].nCount);
             Master.Instance().GetPackage().UpdateItemCount(m_ShopInfoList[1].nID, m_ShopInfoList[1].nCount);

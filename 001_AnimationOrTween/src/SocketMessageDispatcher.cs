@@ -11,7 +11,7 @@ public class SocketMessageDispatcher
     {
         switch (packet.GetOpcode())
         {
-            case (UInt32)PROTOCOL.CS_SC_SERVER_INFO:
+            case (UInt32)PROTOCOL.CS_SC_GetLoginServerInfo:
                 return ReceivelGetLoginServerInfo(packet);
             case (UInt32)PROTOCOL.CS_SC_RENAME:
                 return CS_SC_RENAME(packet);
@@ -23,7 +23,7 @@ public class SocketMessageDispatcher
                 return CS_SC_WEEKBATTLE_INFO(packet);
             case (UInt32)PROTOCOL.CS_SUBMIT_WEEKSCORE:
                 return CS_SUBMIT_WEEKSCORE(packet);
-            case (UInt32)PROTOCOL.HEARTBEAT:
+            case (UInt32)PROTOCOL.SC_HEARTBEAT:
                 return OnHeartBeat(packet);
             default:
                 Debug.Log(string.Format("服务器发来未处理的协议【{0}】", packet.GetOpcode()));

@@ -655,10 +655,10 @@ public class StageSelectUI : MonoBehaviour
     /// </summary>
     void Start()
     {
-        GameObject obj = GameObject.Find("HallMap");
-        if (obj != null)
+        GameObject hallMap = GameObject.Find("HallMap");
+        if (hallMap != null)
         {
-            mMap01 = obj.transform.FindChild("map01_F").gameObject;
+            mMap01 = hallMap.transform.FindChild("map01_F").gameObject;
         }
         // 按钮初始化
         Utility.InitGameObject("Camera/Panel/Anchor_Bottom/StartButton", transform, ref mBtnStart);

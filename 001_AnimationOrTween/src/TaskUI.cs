@@ -142,7 +142,7 @@ public class TaskUI : MonoBehaviour
         TaskConfig taskConfig = null;
         // Main missions take the icon from the mission's first task; other modes take it from the
         // week battle reward data.
-        if (Master.Instance().CurGameMode == MissionGameMode.MAINMISSION_GAMEMODE)
+        if (Master.Instance().CurGameMode == GameMode.GAME_MODE_STAGE)
         {
             taskConfig = TaskManager.Instance().GetTaskConfig(missionConfig.iFirstTaskID);
         }

@@ -1,0 +1,10 @@
+// Stand-in for the NGUI plug-in's UIScrollView: only the drag-start notification.
+using System;
+using UnityEngine;
+
+public class UIScrollView : MonoBehaviour
+{
+	public delegate void OnDragNotification();
+
+	[NonSerialized] public OnDragNotification onDragStarted;
+}

@@ -1,0 +1,247 @@
+// Stand-in for the rest of the Unity engine that the scripts call: Application, Debug, Input,
+// Screen, SystemInfo, Physics and the components and assets with no playback here (Camera,
+// Collider, Renderer, Animator, AudioSource, ...): plain values kept so scripts read them back.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform { WindowsEditor, LinuxPlayer, Android, IPhonePlayer }
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	public enum KeyCode { None, A, Escape }
+	public enum FogMode { Linear, Exponential, ExponentialSquared }
+	public enum TextAnchor { UpperLeft }
+	public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
+	public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+	public enum RenderTextureFormat { ARGB32 }
+	public enum RenderTextureReadWrite { Default, Linear, sRGB }
+
+	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		internal readonly Type m_Type0;
+		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+	}
+
+	public static class Application
+	{
+		public static int targetFrameRate { get; set; } = -1;
+		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+		public static string streamingAssetsPath { get; set; }
+		public static string persistentDataPath { get; set; }
+		public static void Quit() { Engine.QuitRequested = true; }
+		// Both finish at the end of the frame: roots not kept by DontDestroyOnLoad are destroyed,
+		// then the host builds the scene.
+		public static void LoadLevel(string name) { Engine.RequestLevel(name); }
+		public static AsyncOperation LoadLevelAsync(string levelName) { return Engine.RequestLevel(levelName); }
+	}
+
+	public static class Debug
+	{
+		static string Text(object message) { return message == null ? "Null" : message.ToString(); }
+		public static void Log(object message) { Console.Out.WriteLine(Text(message)); }
+		public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + Text(message)); }
+		public static void LogError(object message) { Console.Error.WriteLine("Error: " + Text(message)); }
+		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
+		public static void Break() { }
+	}
+
+	/// <summary>No input unless a caller sets it.</summary>
+	public static class Input
+	{
+		internal static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
+		public static bool anyKey { get { return s_Keys.Count > 0; } }
+		public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return s_Keys.Contains(key); }
+	}
+
+	public static class Screen
+	{
+		public static int width { get { return 1280; } }
+		public static int height { get { return 720; } }
+	}
+
+	public static class SystemInfo
+	{
+		static string s_Id;
+		// Stable from run to run on one machine and user: the save is keyed on it.
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				if (s_Id == null)
+				{
+					string seed = Environment.MachineName + "/" + Environment.UserName;
+					if (System.IO.File.Exists("/etc/machine-id")) seed += "/" + System.IO.File.ReadAllText("/etc/machine-id").Trim();
+					byte[] hash = System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(seed));
+					s_Id = Convert.ToHexString(hash).ToLowerInvariant();
+				}
+				return s_Id;
+			}
+		}
+	}
+
+	/// <summary>No physics simulation: a ray hits nothing.</summary>
+	public static class Physics
+	{
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
+		{
+			hitInfo = new RaycastHit();
+			return false;
+		}
+	}
+
+	public struct NetworkPlayer { public string ipAddress { get { return "127.0.0.1"; } } }
+	public static class Network { public static NetworkPlayer player { get { return new NetworkPlayer(); } } }
+
+	public static class Handheld
+	{
+		public static void PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
+		{
+			Debug.Log("PlayFullScreenMovie " + path + " (no movie playback here)");
+		}
+	}
+
+	/// <summary>The Android bridge: there is no Java VM on this platform.</summary>
+	public class AndroidJavaObject
+	{
+		public T GetStatic<T>(string fieldName) { throw new Exception("AndroidJavaObject: no Java VM on this platform"); }
+		public T Call<T>(string methodName, params object[] args) { throw new Exception("AndroidJavaObject: no Java VM on this platform"); }
+	}
+	public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) { } }
+
+	public static class RenderSettings
+	{
+		public static Color ambientLight { get; set; }
+		public static bool fog { get; set; }
+		public static Color fogColor { get; set; }
+		public static float fogDensity { get; set; }
+		public static float fogStartDistance { get; set; }
+		public static float fogEndDistance { get; set; }
+		public static FogMode fogMode { get; set; }
+	}
+
+	// --- components with nothing to play back ---
+
+	public class Camera : Behaviour
+	{
+		public float orthographicSize = 1;
+		public Rect rect = new Rect(0, 0, 1, 1);
+		public RenderTexture targetTexture;
+		public static Camera main
+		{
+			get
+			{
+				GameObject go = GameObject.FindGameObjectWithTag("MainCamera");
+				return go != null ? go.GetComponent<Camera>() : null;
+			}
+		}
+		// A plain orthographic mapping: the screen's height spans twice orthographicSize.
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+			float unit = Screen.height / (2 * orthographicSize);
+			return new Vector3(Screen.width / 2f + local.x * unit, Screen.height / 2f + local.y * unit, local.z);
+		}
+		public Vector3 ScreenToWorldPoint(Vector3 position)
+		{
+			float unit = Screen.height / (2 * orthographicSize);
+			Vector3 local = new Vector3((position.x - Screen.width / 2f) / unit, (position.y - Screen.height / 2f) / unit, position.z);
+			return transform.position + transform.rotation * local;
+		}
+	}
+
+	public class Collider : Component { public bool enabled = true; }
+	public class BoxCollider : Collider { public Vector3 center; public Vector3 size = Vector3.one; }
+	public class Collision { }
+
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		public Material[] materials = new Material[0];
+	}
+	public class ParticleSystem : Component { public bool IsAlive(bool withChildren) { return false; } }
+
+	public class Material : Object
+	{
+		readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
+		public void SetColor(string propertyName, Color color) { m_Colors[propertyName] = color; }
+	}
+	public class Shader : Object { }
+	public class Font : Object { }
+	public class AudioClip : Object { }
+	public class Texture : Object { public int width; public int height; }
+	public class Texture2D : Texture { }
+	public class RenderTexture : Texture
+	{
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
+		{
+			this.width = width; this.height = height;
+		}
+	}
+
+	public class AudioListener : Behaviour { }
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public bool loop;
+		public float volume = 1;
+		public bool isPlaying { get; private set; }
+		public void Play() { isPlaying = clip != null; }
+		public void Pause() { isPlaying = false; }
+		public void Stop() { isPlaying = false; }
+		public void PlayOneShot(AudioClip clip) { }
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal string m_Name;
+		public float normalizedTime { get; internal set; }
+		public bool IsName(string name) { return m_Name == name; }
+	}
+
+	// No animation playback: the parameters are kept, and a trigger names the state that is
+	// entered; a state lasts one second of game time.
+	public class Animator : Behaviour
+	{
+		readonly Dictionary<string, object> m_Params = new Dictionary<string, object>();
+		string m_State = string.Empty;
+		float m_StateTime;
+		public bool GetBool(string name) { object v; return m_Params.TryGetValue(name, out v) && (bool)v; }
+		public void SetBool(string name, bool value) { m_Params[name] = value; }
+		public void SetInteger(string name, int value) { m_Params[name] = value; }
+		public void SetTrigger(string name) { m_State = name; m_StateTime = Time.time; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo { m_Name = m_State, normalizedTime = Time.time - m_StateTime };
+		}
+	}
+
+	// --- immediate-mode GUI and gizmos: nothing is drawn ---
+
+	public class GUIStyleState { public Color textColor; }
+	public class GUIStyle { public TextAnchor alignment; public GUIStyleState normal = new GUIStyleState(); }
+	public static class GUI
+	{
+		public static Color color { get; set; }
+		public static int depth { get; set; }
+		public static void BeginGroup(Rect position) { }
+		public static void EndGroup() { }
+		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
+		public static void EndScrollView() { }
+		public static void Box(Rect position, string text, GUIStyle style) { }
+		public static bool Button(Rect position, string text) { return false; }
+		public static void DrawTexture(Rect position, Texture image) { }
+	}
+	public static class Gizmos
+	{
+		public static Color color { get; set; }
+		public static void DrawCube(Vector3 center, Vector3 size) { }
+		public static void DrawSphere(Vector3 center, float radius) { }
+		public static void DrawWireSphere(Vector3 center, float radius) { }
+	}
+}
