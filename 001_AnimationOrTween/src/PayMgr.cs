@@ -95,6 +95,7 @@ public class PayMgr : MonoBehaviour
 
 	public void OpenPayUI()
 	{
+		StartCoroutine(CreareGamePayUI());
 	}
 
 	/// <summary>
@@ -103,6 +104,7 @@ public class PayMgr : MonoBehaviour
 	public void OpenSMSPay(SMS_PAY_TYPE payType)
 	{
 		Debug.Log(string.Format("开启短贷支付SDK Rmb Type[{0}]", payType));
+		BillingSDK.PaySMS((int)payType, paid => NoticeShortLendPayResult(paid ? SMSPayResult.SHORTLEND_OK : SMSPayResult.SHORTLEND_FAIL));
 	}
 
 	IEnumerator CreareGamePayUI()

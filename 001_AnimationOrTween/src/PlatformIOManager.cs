@@ -119,7 +119,7 @@ public class PlatformIOManager : MonoBehaviour
     public void AddPayGiveInfo(PayInfo_Ex data)
     {
         //通过充值增加金币
-        int totalGold = data.nGold.Value + data.nGold.Value; 
+        int totalGold = data.nGold.Value + data.nGold_add.Value; 
         int totalDiamond = data.nDiamond.Value + data.nDiamond_add.Value;
         Master.Instance().UpdateItemCount(EItemType.IT_MONEY_GOLD, totalGold);
         StatisticManager.Instance().ReportEvent_items(EItemType.IT_MONEY_GOLD, totalGold, EStatGetWay.BuyGoldDiamondUseRMB);
@@ -212,6 +212,7 @@ public class PlatformIOManager : MonoBehaviour
     public void OnBuyGoods(string goodsName, int number, int goodsID)
     {
         Debug.Log("PlatformIOManager -> OnBuyGoods is run");
+        BillingSDK.Pay(goodsName, AppPayCallBack);
     }
     //*******************************************
     public void InitAppStoreSDK()
