@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -10,6 +11,9 @@ using Xunit;
 static class GameHost
 {
 	static bool s_Booted;
+
+	/// <summary>The game server stand-in, on the port the data names (iSeverPort).</summary>
+	public static GameServer Server;
 
 	public static string Root
 	{
@@ -29,23 +33,33 @@ static class GameHost
 		string work = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(work);
 		Directory.SetCurrentDirectory(work);
+		Server = new GameServer(20000);
+		Server.Start();
 		Program.Boot(Root);
 		Assert.True(RunUntil(() => Engine.LoadedLevelName == "Hall"), "the hall never loaded");
 		RunFrames(30);
 	}
 
+	// Frames advance the game's clock by 1/targetFrameRate each; a millisecond of real time per
+	// frame lets the sockets' replies arrive before the game's timeouts run out.
 	public static bool RunUntil(Func<bool> done, int maxFrames = 3000)
 	{
 		for (int i = 0; i < maxFrames; i++)
 		{
 			if (done()) return true;
-			Engine.Frame();
+			Frame();
 		}
 		return done();
 	}
 
 	public static void RunFrames(int frames)
 	{
-		for (int i = 0; i < frames; i++) Engine.Frame();
+		for (int i = 0; i < frames; i++) Frame();
+	}
+
+	static void Frame()
+	{
+		Engine.Frame();
+		Thread.Sleep(1);
 	}
 }
