@@ -196,8 +196,8 @@ public class GameLevelReportUI : MonoBehaviour {
                                                             iStars, 
                                                             (int)Master.Instance().CurDistance, 
                                                             TaskManager.Instance().IsCompleteTask(missionConfig.iFirstTaskID,iNextIndex),                                                            
-                                                            TaskManager.Instance().IsCompleteTask(missionConfig.iFirstTaskID,iNextIndex),
-                                                            TaskManager.Instance().IsCompleteTask(missionConfig.iFirstTaskID,iNextIndex));
+                                                            TaskManager.Instance().IsCompleteTask(missionConfig.iSecondTaskID,iNextIndex),
+                                                            TaskManager.Instance().IsCompleteTask(missionConfig.iThirdTaskID,iNextIndex));
     }
 
 	private void OnBtnUpgrade(GameObject obj) {

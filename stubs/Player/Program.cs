@@ -33,9 +33,12 @@ public static class Program
 				new GameObject("Hall").AddComponent<Hall>();
 				break;
 			case "Game":
+				// A scene's objects wake once all their components are in place, as in Unity.
 				GameObject game = new GameObject("Game");
+				game.SetActive(false);
 				game.AddComponent<Game>();
 				game.AddComponent<GameSceneUIMgr>();
+				game.SetActive(true);
 				break;
 			default:
 				UnityEngine.Debug.LogError("Scene '" + name + "' is not in the build");

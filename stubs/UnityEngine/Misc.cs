@@ -50,13 +50,24 @@ namespace UnityEngine
 		public static void Break() { }
 	}
 
-	/// <summary>No input unless a caller sets it.</summary>
+	/// <summary>No input unless a caller sets it. On this desktop platform a finger is the mouse.</summary>
 	public static class Input
 	{
 		internal static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
+		static readonly HashSet<int> s_MouseButtons = new HashSet<int>();
 		public static bool anyKey { get { return s_Keys.Count > 0; } }
 		public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_Keys.Contains(key); }
+
+		/// <summary>The pointer in screen pixels; set by the caller.</summary>
+		public static Vector3 mousePosition { get; set; }
+		public static bool GetMouseButton(int button) { return s_MouseButtons.Contains(button); }
+		/// <summary>The caller's side: presses or lets go a mouse button (0 is the finger).</summary>
+		public static void SetMouseButton(int button, bool down)
+		{
+			if (down) s_MouseButtons.Add(button);
+			else s_MouseButtons.Remove(button);
+		}
 	}
 
 	public static class Screen
