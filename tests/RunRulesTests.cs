@@ -95,12 +95,7 @@ public class RunRulesTests
 			Package package = global::Master.Instance().GetPackage();
 			int owned = package.GetItemCount(1004);
 			package.UpdateItemCount(1004, 2 - owned);
-			GameItem button = TheRun.Screen<GameItem>("Icon:UISprite", "Count:UILabel", "CD:UIProgressBar");
-			button.mnID = 1004;
-			button.mIcon = button.transform.Find("Icon").GetComponent<UISprite>();
-			button.mCount = button.transform.Find("Count").GetComponent<UILabel>();
-			button.mTimeCD = button.transform.Find("CD").GetComponent<UIProgressBar>();
-			GameHost.RunFrames(1);
+			GameItem button = TheRun.ItemButton(1004);
 
 			button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 			button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);

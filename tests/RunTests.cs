@@ -108,6 +108,18 @@ sealed class TheRun : IDisposable
 		return over;
 	}
 
+	/// <summary>The HUD's button for an item, as the game UI prefab holds it, started.</summary>
+	public static GameItem ItemButton(int itemId)
+	{
+		GameItem button = Screen<GameItem>("Icon:UISprite", "Count:UILabel", "CD:UIProgressBar");
+		button.mnID = itemId;
+		button.mIcon = button.transform.Find("Icon").GetComponent<UISprite>();
+		button.mCount = button.transform.Find("Count").GetComponent<UILabel>();
+		button.mTimeCD = button.transform.Find("CD").GetComponent<UIProgressBar>();
+		GameHost.RunFrames(1);
+		return button;
+	}
+
 	/// <summary>NGUI's click on a node of a screen.</summary>
 	public static void Click(Component screen, string path)
 	{
@@ -208,12 +220,7 @@ public class RunTests
 			Package package = global::Master.Instance().GetPackage();
 			package.UpdateItemCount(1003, 1);
 			int count = package.GetItemCount(1003);
-			GameItem button = TheRun.Screen<GameItem>("Icon:UISprite", "Count:UILabel", "CD:UIProgressBar");
-			button.mnID = 1003;
-			button.mIcon = button.transform.Find("Icon").GetComponent<UISprite>();
-			button.mCount = button.transform.Find("Count").GetComponent<UILabel>();
-			button.mTimeCD = button.transform.Find("CD").GetComponent<UIProgressBar>();
-			GameHost.RunFrames(1);
+			GameItem button = TheRun.ItemButton(1003);
 
 			button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 			GameHost.RunFrames(2);
