@@ -14,15 +14,6 @@ public static class iTween
 	public enum EaseType
 	{
 		linear,
-		easeInQuad,
-		easeOutQuad,
-		easeInOutQuad,
-		easeInCubic,
-		easeOutCubic,
-		easeInOutCubic,
-		easeInSine,
-		easeOutSine,
-		easeInOutSine,
 		easeOutElastic,
 	}
 
@@ -86,15 +77,6 @@ public static class iTween
 	{
 		switch (type)
 		{
-			case EaseType.easeInQuad: return t * t;
-			case EaseType.easeOutQuad: return 1 - (1 - t) * (1 - t);
-			case EaseType.easeInOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
-			case EaseType.easeInCubic: return t * t * t;
-			case EaseType.easeOutCubic: return 1 - (1 - t) * (1 - t) * (1 - t);
-			case EaseType.easeInOutCubic: return t < 0.5f ? 4 * t * t * t : 1 - 4 * (1 - t) * (1 - t) * (1 - t);
-			case EaseType.easeInSine: return 1 - (float)Math.Cos(t * Math.PI / 2);
-			case EaseType.easeOutSine: return (float)Math.Sin(t * Math.PI / 2);
-			case EaseType.easeInOutSine: return (float)(1 - Math.Cos(t * Math.PI)) / 2;
 			case EaseType.easeOutElastic:
 				// Overshoots and settles: a decaying sine around 1.
 				if (t <= 0) return 0;
