@@ -220,7 +220,7 @@ public class Package
                 newItem.UID = nID;
                 newItem.EType = item_template.m_EType;
                 // This can be -1 when the backpack is full or the item stacks.
-                newItem.Location = PackageCanUsingMinLocation();
+                newItem.Location = (newItem.EType <= EItemType.IT_MONEY_PRICE) ? -1 : PackageCanUsingMinLocation();
                 newItem.Count = nAddValue;
                 AddItem(nID, newItem);
 				LocalDataBaseHandle.HandlePackageItem(newItem,SQLHandle.Insert);
