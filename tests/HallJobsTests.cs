@@ -197,7 +197,6 @@ public class HallJobsTests
 		M.CurrentPetID = 0;
 		LocalDataBaseHandle.HandleMasterItem("CurrentUsePetId", "0");
 		Assert.Equal("0", Saved.Property("CurrentUsePetId"));
-		GameHost.RunFrames(2);
 	}
 
 	[Fact]
@@ -353,7 +352,13 @@ public class HallJobsTests
 		Assert.Equal(saved.ServerTime, DateTime.Parse(Saved.Property("LastGetDailyGiftTime")));
 		Assert.Equal(saved.ServerTime.Date.AddDays(1), DateTime.Parse(Saved.Property("NextGetDailyGiftTime")));
 		Assert.Equal(0, CanGetDailyGift(Saved.Property("LastGetDailyGiftTime"), Saved.Property("NextGetDailyGiftTime"), saved.ServerTime));
+
+		// DailyGiftUI.HideAndDestroyThisAfterSecond: the day's login counts toward the login pet.
+		PetManager.Instance().CollectPetOfTypeLogin();
+		Assert.Equal(Utility.GetUnixTimeStampOfDays().ToString(), Saved.Property("CurrentLoginDay"));
+		Assert.Equal(1, Saved.Pet(2).iCollect.Value);
 	}
+
 	/// <summary>Hall.CanGetDailyGift, which the hall runs as it loads.</summary>
 	public static int CanGetDailyGift(string last, string next, DateTime server)
 	{
