@@ -43,6 +43,12 @@ public class GameServerTests
 	public void LoginGivesServerTimeAndAccount()
 	{
 		LoggedIn();
+		// A request with no session logs in again first.
+		CommunMgr.Instance().CloseAll();
+		SocketMessageSendCenter.AccountID = 0;
+		Master.Instance().GetPerpetualQuality().ServerTime = DateTime.MinValue;
+		AskInfo();
+		Assert.NotEqual(0u, SocketMessageSendCenter.AccountID);
 
 		DateTime serverTime = Master.Instance().GetPerpetualQuality().ServerTime;
 		Assert.InRange((DateTime.UtcNow.AddHours(8) - serverTime).TotalMinutes, -1, 1);

@@ -27,6 +27,7 @@ public class HallRulesTests
 	public void ANewItemTakesTheLowestFreeBagSlotUnlessItStacks(int id, bool stacks)
 	{
 		Package bag = Master.Instance().GetPackage();
+		bag.DeleteItem(id);
 		int slot = bag.PackageCanUsingMinLocation();
 		bag.UpdateItemCount(id, 1);
 
