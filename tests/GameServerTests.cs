@@ -9,19 +9,6 @@ using Xunit;
 
 public class GameServerTests
 {
-	// What the prefab would hold: an object at path under root with component T.
-	static T Child<T>(GameObject root, string path) where T : Component
-	{
-		Transform t = root.transform;
-		foreach (string part in path.Split('/'))
-		{
-			Transform next = t.Find(part);
-			if (next == null) { next = new GameObject(part).transform; next.parent = t; }
-			t = next;
-		}
-		return t.gameObject.GetComponent<T>() ?? t.gameObject.AddComponent<T>();
-	}
-
 	static object Ask(Action<EventHandler<ReceiveCallBackEventArgs>> send)
 	{
 		ReceiveCallBackEventArgs reply = null;
@@ -57,11 +44,10 @@ public class GameServerTests
 
 	static WeeklyBattleNoNameUI NamePopup(out UIInput input, out UIButton ok, out UILabel tips)
 	{
-		GameObject root = new GameObject("WeeklyBattleNoNameUI");
-		ok = Child<UIButton>(root, "Camera/Panel/OkButton");
-		tips = Child<UILabel>(root, "Camera/Panel/Error");
-		input = Child<UIInput>(root, "Camera/Panel/UIInput");
-		WeeklyBattleNoNameUI popup = root.AddComponent<WeeklyBattleNoNameUI>();
+		WeeklyBattleNoNameUI popup = GameHost.Prefab<WeeklyBattleNoNameUI>("Camera/Panel/OkButton:UIButton", "Camera/Panel/Error:UILabel", "Camera/Panel/UIInput:UIInput");
+		ok = popup.transform.Find("Camera/Panel/OkButton").GetComponent<UIButton>();
+		tips = popup.transform.Find("Camera/Panel/Error").GetComponent<UILabel>();
+		input = popup.transform.Find("Camera/Panel/UIInput").GetComponent<UIInput>();
 		GameHost.RunFrames(1);
 		return popup;
 	}
@@ -133,28 +119,23 @@ public class GameServerTests
 		Ask(r => SocketMessageSendCenter.SendCS_SUBMIT_WEEKSCORE(999999, week - 1, null, r));
 
 		// The hall's weekly battle button asks for last week's rank when it starts.
-		GameObject button = new GameObject("WeekBattleBtn");
-		GameObject tipsSprite = Child<UILabel>(button, "Sprite/Label").transform.parent.gameObject;
-		HallWeekBattleModel model = button.AddComponent<HallWeekBattleModel>();
+		HallWeekBattleModel model = GameHost.Prefab<HallWeekBattleModel>("Sprite/Label:UILabel");
+		GameObject tipsSprite = model.transform.Find("Sprite").gameObject;
 		Assert.True(GameHost.RunUntil(() => WeekBattleMgr.Instance().LastWeekBattleRank == 1, 600), "no rank");
 		Assert.True(tipsSprite.activeSelf);
 		Assert.Equal(1, Master.Instance().GetPerpetualQuality().LastWeekBattleRank);
 
 		int diamonds = Master.Instance().GetPackage().GetItemCount(EItemType.IT_MONEY_DIAMOND);
-		GameObject popup = new GameObject("WeeklyBattleGetAward");
-		GameObject get = Child<Transform>(popup, "Camera/Panel/OkButton").gameObject;
-		Child<Transform>(popup, "Camera/Panel/CloseButton");
-		Child<UISprite>(popup, "Camera/Panel/Icon");
-		Child<UILabel>(popup, "Camera/Panel/Rank");
-		Child<UILabel>(popup, "Camera/Panel/AwardNum");
-		popup.AddComponent<WeeklyBattleGetAwardUI>().InitData(model);
+		WeeklyBattleGetAwardUI popup = GameHost.Prefab<WeeklyBattleGetAwardUI>("Camera/Panel/OkButton", "Camera/Panel/CloseButton", "Camera/Panel/Icon:UISprite", "Camera/Panel/Rank:UILabel", "Camera/Panel/AwardNum:UILabel");
+		GameObject get = popup.transform.Find("Camera/Panel/OkButton").gameObject;
+		popup.InitData(model);
 		GameHost.RunFrames(1);
 		UIEventListener.Get(get).onClick(get);
 		Assert.True(GameHost.RunUntil(() => popup == null, 600), "no reward");
 
 		Assert.Equal(diamonds + 50, Master.Instance().GetPackage().GetItemCount(EItemType.IT_MONEY_DIAMOND));
 		Assert.Equal("0", LocalDataBaseHandle.LoadMasterPropertiesFromDB()["WeekBattleRank"]);
-		UnityEngine.Object.Destroy(button);
+		UnityEngine.Object.Destroy(model.gameObject);
 		GameHost.RunFrames(1);
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -333,18 +334,16 @@ public class HallJobsTests
 		saved.ServerTime = DateTime.Today.AddHours(10);
 		Assert.Equal(1, CanGetDailyGift(saved.LastGetDailyGiftTime, saved.NextGetDailyGiftTime, saved.ServerTime));
 
-		// DailyGiftUI.GetButton_OnClick on day 1 of a fresh save
 		GiftData gift = GiftDataManager.Instance().GiftDataBase.Daily1GiftList[0];
 		int held = Saved.Count(gift.DataBaseID);
-		Bag.UpdateItemCount(gift.DataBaseID, gift.Count);
-		// DailyGiftUI.UpdateDailyGiftData
-		saved.GetDailyGiftCount++;
-		saved.LastGetDailyGiftTime = saved.ServerTime.ToString();
-		saved.NextGetDailyGiftTime = saved.ServerTime.AddDays(1).ToShortDateString();
-		LocalDataBaseHandle.HandleMasterItem("CycleDailyGiftCount", saved.CycleDailyGiftCount.ToString());
-		LocalDataBaseHandle.HandleMasterItem("GetDailyGiftCount", saved.GetDailyGiftCount.ToString());
-		LocalDataBaseHandle.HandleMasterItem("LastGetDailyGiftTime", saved.LastGetDailyGiftTime);
-		LocalDataBaseHandle.HandleMasterItem("NextGetDailyGiftTime", saved.NextGetDailyGiftTime);
+		string[] nodes = { "Camera/Panel/GetButton:UIButton", "Camera/Panel/CloseButton:UIButton" };
+		for (int day = 1; day <= 7; day++)
+			nodes = nodes.Concat(new[] { "AlreadyGet:UISprite", "Icon:UISprite", "Current", "NumText:UILabel", "NameText:UILabel", ":DailyGiftItem" }.Select(n => "Camera/Panel/Day" + day + (n.StartsWith(":") ? n : "/" + n))).ToArray();
+		DailyGiftUI popup = GameHost.Prefab<DailyGiftUI>(nodes);
+		GameHost.RunFrames(1);
+		GameObject get = popup.transform.Find("Camera/Panel/GetButton").gameObject;
+		UIEventListener.Get(get).onClick(get);
+		Assert.True(GameHost.RunUntil(() => popup == null, 300));
 
 		Assert.Equal(held + gift.Count, Saved.Count(gift.DataBaseID));
 		Assert.Equal("1", Saved.Property("GetDailyGiftCount"));
@@ -352,9 +351,7 @@ public class HallJobsTests
 		Assert.Equal(saved.ServerTime, DateTime.Parse(Saved.Property("LastGetDailyGiftTime")));
 		Assert.Equal(saved.ServerTime.Date.AddDays(1), DateTime.Parse(Saved.Property("NextGetDailyGiftTime")));
 		Assert.Equal(0, CanGetDailyGift(Saved.Property("LastGetDailyGiftTime"), Saved.Property("NextGetDailyGiftTime"), saved.ServerTime));
-
-		// DailyGiftUI.HideAndDestroyThisAfterSecond: the day's login counts toward the login pet.
-		PetManager.Instance().CollectPetOfTypeLogin();
+		// Closing counts the day's login toward the login pet.
 		Assert.Equal(Utility.GetUnixTimeStampOfDays().ToString(), Saved.Property("CurrentLoginDay"));
 		Assert.Equal(1, Saved.Pet(2).iCollect.Value);
 	}

@@ -141,7 +141,7 @@ public class RunRulesTests
 			Assert.Equal(0, Time.timeScale);
 			Time.timeScale = 1;
 
-			GamePauseUI pause = TheRun.Screen<GamePauseUI>("Camera/Panel/Ok", "Camera/Panel/Quit", "Camera/Panel/CountDown:UILabel", "Camera/Panel/Background");
+			GamePauseUI pause = GameHost.Prefab<GamePauseUI>("Camera/Panel/Ok", "Camera/Panel/Quit", "Camera/Panel/CountDown:UILabel", "Camera/Panel/Background");
 			GameHost.RunFrames(1);
 			TheRun.Click(pause, "Camera/Panel/Quit");
 			GameHost.RunFrames(2);
@@ -181,7 +181,7 @@ public class RunRulesTests
 		{
 			run.Master.AddComponent<BoxCollider>();
 			GameObject trigger = new GameObject("CameraTrigger");
-			TheRun.Node(trigger, "Middle").transform.position = new Vector3(5, 20, 10);
+			GameHost.Node(trigger, "Middle").transform.position = new Vector3(5, 20, 10);
 			CameraTrigger camera = trigger.AddComponent<CameraTrigger>();
 			camera.actionType = CameraTrigger.ActionType.RollerCaster;
 			camera.actionOnOff = true;

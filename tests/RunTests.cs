@@ -37,14 +37,14 @@ sealed class TheRun : IDisposable
 	{
 		Master = new GameObject("Master") { tag = "Master" };
 		Object.DontDestroyOnLoad(Master);
-		Node(Master, "Ray");
-		Node(Master, "Ray1");
-		Node(Master, "Ray2");
-		Node(Master, "Effect").AddComponent<MasterEffect>();
-		GameObject avatar = Node(Master, "Avatar");
+		GameHost.Node(Master, "Ray");
+		GameHost.Node(Master, "Ray1");
+		GameHost.Node(Master, "Ray2");
+		GameHost.Node(Master, "Effect").AddComponent<MasterEffect>();
+		GameObject avatar = GameHost.Node(Master, "Avatar");
 		avatar.tag = "Avatar";
 		avatar.AddComponent<Animator>();
-		Node(Master, "CameraRoot").AddComponent<Animator>().gameObject.AddComponent<CameraEffect>();
+		GameHost.Node(Master, "CameraRoot").AddComponent<Animator>().gameObject.AddComponent<CameraEffect>();
 		Application.LoadLevel("Game");
 		GameHost.RunFrames(1);
 		UIMgr = GameObject.Find("Game").GetComponent<GameSceneUIMgr>();
@@ -81,25 +81,10 @@ sealed class TheRun : IDisposable
 		return thing;
 	}
 
-	/// <summary>A UI prefab: nodes by slash path, ":Type" adding a widget, then the screen's script on the root.</summary>
-	public static T Screen<T>(params string[] paths) where T : Component
-	{
-		GameObject root = new GameObject(typeof(T).Name);
-		foreach (string path in paths)
-		{
-			string[] parts = path.Split(':');
-			GameObject node = root;
-			foreach (string name in parts[0].Split('/'))
-				node = node.transform.Find(name) != null ? node.transform.Find(name).gameObject : Node(node, name);
-			if (parts.Length > 1) node.AddComponent(parts[1]);
-		}
-		return root.AddComponent<T>();
-	}
-
 	/// <summary>The stage's death screen as GameSceneUIMgr loads it and Game shows it once the death animation ends.</summary>
 	public GameLevelOverUI DeathScreen()
 	{
-		GameLevelOverUI over = Screen<GameLevelOverUI>("Camera/Panel/PlayAgain", "Camera/Panel/CloseButton", "Camera/Panel/RebornButton",
+		GameLevelOverUI over = GameHost.Prefab<GameLevelOverUI>("Camera/Panel/PlayAgain", "Camera/Panel/CloseButton", "Camera/Panel/RebornButton",
 			"Camera/Panel/UpgradeButton", "Camera/Panel/Sprite/Star1/Star", "Camera/Panel/Sprite/Star2/Star", "Camera/Panel/Sprite/Star3/Star",
 			"Camera/Panel/RMB/Label:UILabel", "Camera/Panel/Percent:UILabel", "Camera/Panel/RebornButton/Price:UILabel", "Camera/Panel/Star1:UISprite");
 		over.InitData(UIMgr);
@@ -111,7 +96,7 @@ sealed class TheRun : IDisposable
 	/// <summary>The HUD's button for an item, as the game UI prefab holds it, started.</summary>
 	public static GameItem ItemButton(int itemId)
 	{
-		GameItem button = Screen<GameItem>("Icon:UISprite", "Count:UILabel", "CD:UIProgressBar");
+		GameItem button = GameHost.Prefab<GameItem>("Icon:UISprite", "Count:UILabel", "CD:UIProgressBar");
 		button.mnID = itemId;
 		button.mIcon = button.transform.Find("Icon").GetComponent<UISprite>();
 		button.mCount = button.transform.Find("Count").GetComponent<UILabel>();
@@ -124,13 +109,6 @@ sealed class TheRun : IDisposable
 	public static void Click(Component screen, string path)
 	{
 		screen.transform.Find(path).gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-	}
-
-	public static GameObject Node(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
 	}
 }
 
@@ -258,7 +236,7 @@ public class RunTests
 	{
 		using (TheRun run = TheRun.Start())
 		{
-			GamePauseUI pause = TheRun.Screen<GamePauseUI>("Camera/Panel/Ok", "Camera/Panel/Quit", "Camera/Panel/CountDown:UILabel", "Camera/Panel/Background");
+			GamePauseUI pause = GameHost.Prefab<GamePauseUI>("Camera/Panel/Ok", "Camera/Panel/Quit", "Camera/Panel/CountDown:UILabel", "Camera/Panel/Background");
 			GameHost.RunFrames(1);
 			Assert.Equal(0, Time.timeScale);
 			Assert.False(run.Action.IsAcceptFingerLeft);
@@ -297,7 +275,7 @@ public class RunTests
 			master.CurDistance = 600;
 			master.CurGold = 10;
 			master.GetTaskProgress().Update();
-			TheRun.Screen<GameLevelReportUI>().InitData(run.Game, run.UIMgr);
+			GameHost.Prefab<GameLevelReportUI>().InitData(run.Game, run.UIMgr);
 
 			Assert.True(record.iStars >= 1 && record.iDistance >= 600 && record.bIsFirstTaskDone);
 			Assert.Equal(secondDone, record.bIsSecondTaskDone);
