@@ -1,9 +1,11 @@
 // Stand-in for the Unity player (the host program): builds the first scene with the Startup
 // script, runs frames at Application.targetFrameRate and builds each scene the scripts load.
-// Scenes hold only their root script objects; art is not part of this build.
+// Scenes.json holds each scene's root objects (the prefab format: nodes, components, links), the
+// ones that the scripts find in the scene and that no script creates; art is not part of this build.
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text.Json;
 using System.Threading;
 using UnityEngine;
 
@@ -15,6 +17,7 @@ public static class Program
 	/// </summary>
 	public static void Boot(string root)
 	{
+		s_Scenes = Path.Combine(root, "stubs", "Player", "Scenes.json");
 		Application.streamingAssetsPath = Path.Combine(root, "Assets", "StreamingAssets");
 		Application.persistentDataPath = Path.GetFullPath("Database");
 		Directory.CreateDirectory(Application.persistentDataPath);
@@ -22,27 +25,16 @@ public static class Program
 		Engine.LoadScene("Startup");
 	}
 
+	static string s_Scenes;
+
+	// A scene's objects wake once all of them are in place, as in Unity.
 	public static void BuildScene(string name)
 	{
-		switch (name)
+		using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(s_Scenes)))
 		{
-			case "Startup":
-				new GameObject("Startup").AddComponent<Startup>();
-				break;
-			case "Hall":
-				new GameObject("Hall").AddComponent<Hall>();
-				break;
-			case "Game":
-				// A scene's objects wake once all their components are in place, as in Unity.
-				GameObject game = new GameObject("Game");
-				game.SetActive(false);
-				game.AddComponent<Game>();
-				game.AddComponent<GameSceneUIMgr>();
-				game.SetActive(true);
-				break;
-			default:
-				UnityEngine.Debug.LogError("Scene '" + name + "' is not in the build");
-				break;
+			JsonElement scene;
+			if (doc.RootElement.TryGetProperty(name, out scene)) Engine.BuildScene(scene.GetRawText());
+			else UnityEngine.Debug.LogError("Scene '" + name + "' is not in the build");
 		}
 	}
 

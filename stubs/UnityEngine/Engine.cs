@@ -61,6 +61,13 @@ namespace UnityEngine
 		public static bool QuitRequested { get; internal set; }
 		public static string LoadedLevelName { get; private set; }
 
+		/// <summary>Builds a scene's root objects from JSON (root name to node, as in a prefab) and wakes them.</summary>
+		public static GameObject[] BuildScene(string json)
+		{
+			using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(json))
+				return AssetReader.ReadScene(doc.RootElement);
+		}
+
 		public static void LoadScene(string name)
 		{
 			LoadedLevelName = name;
