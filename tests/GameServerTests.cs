@@ -42,6 +42,15 @@ public class GameServerTests
 		Assert.NotEqual("0.0.0.0", CommunMgr.Instance().GetServerIP(SocketMessageSendCenter.socketName));
 	}
 
+	[Fact]
+	public void ThePushTokenReachesTheGameServer()
+	{
+		LoggedIn();
+		PlatformIOManager.Instance().SendPushTokenToServer();
+		string token = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity").Call<string>("GetToken");
+		Assert.True(GameHost.RunUntil(() => GameHost.Server.PushTokenOf(SocketMessageSendCenter.AccountID) == token, 600), "the token never reached the server");
+	}
+
 	static WeeklyBattleNoNameUI NamePopup(out UIInput input, out UIButton ok, out UILabel tips)
 	{
 		WeeklyBattleNoNameUI popup = GameHost.Prefab<WeeklyBattleNoNameUI>("Camera/Panel/OkButton:UIButton", "Camera/Panel/Error:UILabel", "Camera/Panel/UIInput:UIInput");

@@ -47,6 +47,12 @@ public class GameServer
 		m_Listener.Stop();
 	}
 
+	/// <summary>The push token the account last sent (20021), or null.</summary>
+	public string PushTokenOf(uint account)
+	{
+		lock (m_Lock) { string token; return m_PushTokens.TryGetValue(account, out token) ? token : null; }
+	}
+
 	/// <summary>Weeks since 1970-01-01; the battle's scores are kept per week.</summary>
 	public static int CurrentWeek()
 	{

@@ -18,6 +18,8 @@ public static class Program
 	public static void Boot(string root)
 	{
 		s_Scenes = Path.Combine(root, "stubs", "Player", "Scenes.json");
+		// The scripts' assembly, as the Unity player loads it; scenes name their types.
+		System.Reflection.Assembly.Load("Assembly-CSharp");
 		Application.streamingAssetsPath = Path.Combine(root, "Assets", "StreamingAssets");
 		Application.persistentDataPath = Path.GetFullPath("Database");
 		Directory.CreateDirectory(Application.persistentDataPath);

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop: the lifecycle calls (Awake, OnEnable, Start,
-// Update, LateUpdate, OnDisable, OnDestroy) by reflection, coroutines, time, deferred Destroy,
+// Update, LateUpdate, OnGUI, OnDisable, OnDestroy) by reflection, coroutines, time, deferred Destroy,
 // Instantiate and scene loads. The host (stubs/Player) drives it through Engine.Frame().
 using System;
 using System.Collections;
@@ -83,6 +83,7 @@ namespace UnityEngine
 			Time.realtimeSinceStartup += dt;
 			Time.deltaTime = dt * Time.timeScale;
 			Time.time += Time.deltaTime;
+			Input.NextFrame();
 
 			for (int guard = 0; guard < 10; guard++)
 			{
@@ -102,6 +103,8 @@ namespace UnityEngine
 				if (!c.m_Done && Ready(c)) Step(c);
 			foreach (MonoBehaviour b in s_Behaviours.ToArray())
 				if (b.m_Started && Runs(b)) Call(b, "LateUpdate");
+			foreach (MonoBehaviour b in s_Behaviours.ToArray())
+				if (b.m_Started && Runs(b)) Call(b, "OnGUI");
 
 			while (s_ToDestroy.Count > 0)
 			{
@@ -145,8 +148,23 @@ namespace UnityEngine
 						if (c.Name == name) { t = c; break; }
 				if (t != null) break;
 			}
+			if (t == null && LoadReferences()) return FindType(name);
 			if (t != null) s_Types[name] = t;
 			return t;
+		}
+		// Loads the assemblies that the loaded ones reference (a script's type may be in one that
+		// no code has touched yet); true if any was new.
+		static bool LoadReferences()
+		{
+			bool any = false;
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+				foreach (AssemblyName r in a.GetReferencedAssemblies())
+					if (Array.TrueForAll(AppDomain.CurrentDomain.GetAssemblies(), x => x.GetName().Name != r.Name))
+					{
+						try { Assembly.Load(r); any = true; }
+						catch (System.IO.IOException) { }
+					}
+			return any;
 		}
 		static Type[] SafeTypes(Assembly a)
 		{

@@ -53,11 +53,26 @@ namespace UnityEngine
 	/// <summary>No input unless a caller sets it. On this desktop platform a finger is the mouse.</summary>
 	public static class Input
 	{
-		internal static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> s_Pressed = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
 		static readonly HashSet<int> s_MouseButtons = new HashSet<int>();
 		public static bool anyKey { get { return s_Keys.Count > 0; } }
 		public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return s_Keys.Contains(key); }
+		/// <summary>Only on the frame the key goes down.</summary>
+		public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
+		/// <summary>The caller's side: presses or lets go a key; it counts as down on the next frame.</summary>
+		public static void SetKey(KeyCode key, bool down)
+		{
+			if (down && s_Keys.Add(key)) s_Pressed.Add(key);
+			else if (!down) s_Keys.Remove(key);
+		}
+		internal static void NextFrame()
+		{
+			s_Down.Clear();
+			s_Down.UnionWith(s_Pressed);
+			s_Pressed.Clear();
+		}
 
 		/// <summary>The pointer in screen pixels; set by the caller.</summary>
 		public static Vector3 mousePosition { get; set; }
@@ -117,13 +132,32 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>The Android bridge: there is no Java VM on this platform.</summary>
+	/// <summary>
+	/// The Android bridge: there is no Java VM on this platform. It stands in for the game's Android
+	/// activity as far as the game calls it: UnityPlayer's static "currentActivity", whose GetToken
+	/// answers this device's push token (stable, as deviceUniqueIdentifier is). Anything else throws.
+	/// </summary>
 	public class AndroidJavaObject
 	{
-		public T GetStatic<T>(string fieldName) { throw new Exception("AndroidJavaObject: no Java VM on this platform"); }
-		public T Call<T>(string methodName, params object[] args) { throw new Exception("AndroidJavaObject: no Java VM on this platform"); }
+		internal string m_ClassName;
+
+		public T GetStatic<T>(string fieldName)
+		{
+			if (m_ClassName == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity" && typeof(T) == typeof(AndroidJavaObject))
+				return (T)(object)new AndroidJavaObject { m_ClassName = "currentActivity" };
+			throw new Exception("AndroidJavaObject: no Java VM on this platform");
+		}
+		public T Call<T>(string methodName, params object[] args)
+		{
+			if (m_ClassName == "currentActivity" && methodName == "GetToken" && typeof(T) == typeof(string))
+			{
+				byte[] hash = System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes("push token " + SystemInfo.deviceUniqueIdentifier));
+				return (T)(object)Convert.ToHexString(hash).ToLowerInvariant();
+			}
+			throw new Exception("AndroidJavaObject: no Java VM on this platform");
+		}
 	}
-	public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) { } }
+	public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) { m_ClassName = className; } }
 
 	public static class RenderSettings
 	{
