@@ -1,11 +1,20 @@
 // Stand-in for the NGUI plug-in's EventDelegate: a callback kept in the lists that widgets raise on a change.
+// One set in a prefab names a script (its target) and a public method of it, as the inspector does.
+using System;
 using System.Collections.Generic;
+using UnityEngine;
 
+[Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
 
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
+
 	Callback mCallback;
+
+	EventDelegate() { }
 
 	public EventDelegate(Callback callback)
 	{
@@ -15,6 +24,7 @@ public class EventDelegate
 	public void Execute()
 	{
 		if (mCallback != null) mCallback();
+		else if (mTarget != null && mMethodName != null) mTarget.GetType().GetMethod(mMethodName, Type.EmptyTypes).Invoke(mTarget, null);
 	}
 
 	/// <summary>Adds the callback to the list unless it is there already; returns its entry.</summary>

@@ -1,9 +1,18 @@
-// Stand-in for the NGUI plug-in's UIButton: whether it takes clicks, mirrored on its collider.
+// Stand-in for the NGUI plug-in's UIButton: whether it takes clicks, mirrored on its collider; a click
+// while enabled raises onClick.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UIButton : MonoBehaviour
 {
 	[SerializeField] bool mIsEnabled = true;
+
+	public List<EventDelegate> onClick = new List<EventDelegate>();
+
+	void OnClick()
+	{
+		if (isEnabled) EventDelegate.Execute(onClick);
+	}
 
 	public bool isEnabled
 	{

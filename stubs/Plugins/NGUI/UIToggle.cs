@@ -1,13 +1,22 @@
-// Stand-in for the NGUI plug-in's UIToggle: an on/off value that raises onChange when it changes.
+// Stand-in for the NGUI plug-in's UIToggle: an on/off value that raises onChange when it changes; one of
+// a group turns the group's others off.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UIToggle : MonoBehaviour
 {
-	[NonSerialized] public List<EventDelegate> onChange = new List<EventDelegate>();
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+
+	/// <summary>Toggles of one group (not 0) are exclusive: one turned on turns the others off.</summary>
+	public int group;
+
+	static readonly List<UIToggle> s_Enabled = new List<UIToggle>();
 
 	[SerializeField] bool mValue;
+
+	void OnEnable() { s_Enabled.Add(this); }
+	void OnDisable() { s_Enabled.Remove(this); }
 
 	public bool value
 	{
@@ -16,6 +25,9 @@ public class UIToggle : MonoBehaviour
 		{
 			if (mValue == value) return;
 			mValue = value;
+			if (value && group != 0)
+				foreach (UIToggle t in s_Enabled.ToArray())
+					if (t != this && t.group == group) t.value = false;
 			EventDelegate.Execute(onChange);
 		}
 	}
