@@ -395,7 +395,7 @@ namespace UnityEngine
 		static bool Serialized(FieldInfo f)
 		{
 			if (f.IsStatic || f.IsNotSerialized || f.IsInitOnly) return false;
-			if (f.DeclaringType.Assembly == typeof(Engine).Assembly) return f.DeclaringType != typeof(Object) && f.DeclaringType != typeof(Component) && f.DeclaringType != typeof(Behaviour) && f.DeclaringType != typeof(MonoBehaviour);
+			if (f.DeclaringType.Assembly == typeof(Engine).Assembly) return f.DeclaringType != typeof(Object) && f.DeclaringType != typeof(Component) && (f.DeclaringType != typeof(Behaviour) || f.Name == "m_Enabled") && f.DeclaringType != typeof(MonoBehaviour);
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
 		}
 

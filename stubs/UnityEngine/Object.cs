@@ -289,7 +289,8 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		bool m_Enabled = true;
+		// Serialized as in Unity, so a prefab can hold a behaviour that starts disabled ("m_Enabled": false).
+		[SerializeField] bool m_Enabled = true;
 		public bool enabled
 		{
 			get { return m_Enabled; }
