@@ -35,6 +35,9 @@ sealed class TheRun : IDisposable
 
 	TheRun()
 	{
+		// The run gets its own Master: the one the hall placed from the Master resource goes.
+		GameObject placed = GameObject.Find("Master");
+		if (placed != null) { Object.Destroy(placed); GameHost.RunFrames(1); }
 		Master = new GameObject("Master") { tag = "Master" };
 		Object.DontDestroyOnLoad(Master);
 		GameHost.Node(Master, "Ray");
@@ -58,6 +61,8 @@ sealed class TheRun : IDisposable
 		Game.EndGame();
 		Assert.True(GameHost.RunUntil(() => Engine.LoadedLevelName == "Hall" && GameObject.Find("Game") == null));
 		Object.Destroy(Master);
+		// The hall places a Master of its own again and shows its UI once it has loaded.
+		Assert.True(GameHost.RunUntil(() => GameObject.Find("HallUI") != null));
 		GameHost.RunFrames(2);
 	}
 
