@@ -23,10 +23,6 @@ public static class Program
 		Application.streamingAssetsPath = Path.Combine(root, "Assets", "StreamingAssets");
 		Application.persistentDataPath = Path.GetFullPath("Database");
 		Directory.CreateDirectory(Application.persistentDataPath);
-		// The game's scripts and the plug-ins they use, loaded before a scene names their types
-		// (nothing here uses them first).
-		foreach (System.Reflection.AssemblyName a in AppDomain.CurrentDomain.Load("Assembly-CSharp").GetReferencedAssemblies())
-			AppDomain.CurrentDomain.Load(a);
 		Engine.SceneBuilder = BuildScene;
 		Engine.LoadScene("Startup");
 	}
