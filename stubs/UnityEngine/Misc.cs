@@ -111,13 +111,34 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>No physics simulation: a ray hits nothing.</summary>
+	/// <summary>
+	/// No physics simulation (no contacts are sent). A ray hits the nearest box collider of the
+	/// mask's layers whose box it enters within the distance; as in Unity, not one it starts in.
+	/// </summary>
 	public static class Physics
 	{
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
 		{
 			hitInfo = new RaycastHit();
-			return false;
+			foreach (GameObject go in Engine.AllObjects())
+				foreach (BoxCollider box in go.GetComponents<BoxCollider>())
+				{
+					if (!box.enabled || !go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) continue;
+					Vector3 o = go.transform.InverseTransformPoint(ray.origin) - box.center, d = go.transform.InverseTransformPoint(ray.origin + ray.direction) - box.center - o;
+					float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z }, halves = { box.size.x / 2, box.size.y / 2, box.size.z / 2 };
+					float near = 0, far = distance;
+					bool inside = true;
+					for (int i = 0; i < 3; i++)
+					{
+						inside &= Mathf.Abs(os[i]) < halves[i];
+						if (ds[i] == 0) { if (Mathf.Abs(os[i]) > halves[i]) far = -1; continue; }
+						float a = (-halves[i] - os[i]) / ds[i], b = (halves[i] - os[i]) / ds[i];
+						near = Mathf.Max(near, Mathf.Min(a, b));
+						far = Mathf.Min(far, Mathf.Max(a, b));
+					}
+					if (near <= far && !inside && (hitInfo.collider == null || near < hitInfo.distance)) hitInfo = new RaycastHit { collider = box, distance = near };
+				}
+			return hitInfo.collider != null;
 		}
 	}
 
@@ -250,16 +271,23 @@ namespace UnityEngine
 	}
 
 	// No animation playback: the parameters are kept, and a trigger names the state that is
-	// entered; a state lasts one second of game time.
+	// entered; a state lasts one second of game time. As the game's avatar controller does, a
+	// death bool (Die1-4) enters its death state (Dead1-4), which no trigger leaves until the bool
+	// is cleared.
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<string, object> m_Params = new Dictionary<string, object>();
 		string m_State = string.Empty;
 		float m_StateTime;
+		bool m_Dead;
 		public bool GetBool(string name) { object v; return m_Params.TryGetValue(name, out v) && (bool)v; }
-		public void SetBool(string name, bool value) { m_Params[name] = value; }
+		public void SetBool(string name, bool value)
+		{
+			m_Params[name] = value;
+			if (name.StartsWith("Die")) { m_Dead = false; SetTrigger(value ? "Dead" + name.Substring(3) : string.Empty); m_Dead = value; }
+		}
 		public void SetInteger(string name, int value) { m_Params[name] = value; }
-		public void SetTrigger(string name) { m_State = name; m_StateTime = Time.time; }
+		public void SetTrigger(string name) { if (!m_Dead) { m_State = name; m_StateTime = Time.time; } }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			return new AnimatorStateInfo { m_Name = m_State, normalizedTime = Time.time - m_StateTime };
