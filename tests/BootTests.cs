@@ -24,7 +24,16 @@ public class BootTests
 		foreach (string table in new[] { "gd_package", "gd_pet", "gd_mount", "gd_role", "gd_master", "gd_record", "gd_Achievements", "gd_mainquestdoing", "gd_randquestdoing", "gd_mainquestover" })
 			Assert.Contains(table, tables);
 
-		Assert.NotNull(GameObject.Find("Hall").GetComponent<Hall>());
+		// The hall loaded to its end: HallUI initialised and shown, the master with its avatar at
+		// the first start point, the loading screens gone once the bar was full.
+		Hall hall = GameObject.Find("Hall").GetComponent<Hall>();
+		Assert.Same(GameObject.Find("HallUI").GetComponent<HallUI>(), hall.GetHallUIScript());
+		GameObject master = GameObject.Find("Master");
+		Assert.Equal(GameObject.Find("HallMap/StartLocation01").transform.position, master.transform.position);
+		Assert.Equal("Avatar", master.transform.Find("Avatar").tag);
+		Assert.Null(GameObject.Find("LoadingUI"));
+		Assert.Equal(1f, GameHost.StartProgress.value);
+		Assert.True(GameHost.StartProgress == null);
 		Assert.NotEmpty(LocalDataBaseHandle.LoadPackageFromDB());
 		Assert.NotEmpty(LocalDataBaseHandle.LoadRoleDataFromDB());
 		Assert.NotEmpty(LocalDataBaseHandle.LoadPetDataFromDB());

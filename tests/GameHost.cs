@@ -14,6 +14,8 @@ static class GameHost
 
 	/// <summary>The game server stand-in, on the port the data names (iSeverPort).</summary>
 	public static GameServer Server;
+	/// <summary>The Startup scene's loading bar, kept to read after the hall loads.</summary>
+	public static UIProgressBar StartProgress;
 
 	public static string Root
 	{
@@ -36,6 +38,7 @@ static class GameHost
 		Server = new GameServer(20000);
 		Server.Start();
 		Program.Boot(Root);
+		StartProgress = GameObject.Find("StartLoadingUI/Camera/Panel/Progressbar").GetComponent<UIProgressBar>();
 		Assert.True(RunUntil(() => Engine.LoadedLevelName == "Hall"), "the hall never loaded");
 		RunFrames(30);
 	}
