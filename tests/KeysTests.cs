@@ -1,8 +1,37 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 public class KeysTests
 {
+	/// <summary>A key pressed for a frame, then let go.</summary>
+	static void Press(KeyCode key)
+	{
+		Input.SetKey(key, true);
+		GameHost.RunFrames(1);
+		Input.SetKey(key, false);
+		GameHost.RunFrames(30);
+	}
+
+	[Fact]
+	public void TheBackKeyInTheHallAsksToQuitAndItsOkQuits()
+	{
+		GameHost.Boot();
+		Press(KeyCode.Escape);
+		GameObject box = GameObject.Find("GeneralDialogBox");
+		Assert.Equal("是否退出游戏", box.transform.Find("Camera/Panel/Label").GetComponent<UILabel>().text);
+		Press(KeyCode.Escape);
+		Assert.Null(GameObject.Find("GeneralDialogBox"));
+
+		Press(KeyCode.Escape);
+		GameObject.Find("GeneralDialogBox/Camera/Panel/OkButton").SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		GameHost.RunFrames(2);
+		Assert.True(Engine.QuitRequested);
+		Assert.Null(GameObject.Find("GeneralDialogBox"));
+		// The program would end here; the tests' one goes on, so the back key is handed back.
+		typeof(PlatformIOManager).GetField("m_isQuit", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(PlatformIOManager.Instance(), false);
+	}
+
 	[Fact]
 	public void TheSplashScreenFadesInWaitsAndFadesOut()
 	{
