@@ -22,7 +22,7 @@ public class RunRulesTests
 			Assert.Equal(new Vector3(25, 0, 40), path.GetPositionOnSpline(65));
 			Assert.Equal(Vector3.right, path.GetQuaternionOnSpline(65) * Vector3.forward);
 
-			// The first road's marker, near its end.
+			// The first road's arrange marker, near its end; the runner stands on the road's ground.
 			Assert.True(run.Until(() => road.GetChild(0).name == "2"));
 			Assert.Equal(new[] { "2", "1", "2" }, new[] { road.GetChild(0).name, road.GetChild(1).name, road.GetChild(2).name });
 			Assert.Equal(100, path.GetSplineLength(), 3);

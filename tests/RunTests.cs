@@ -53,23 +53,24 @@ sealed class TheRun : IDisposable
 		Click("GameLevelReportUI/Camera/Panel/PlayAgainButton");
 		// The hall opens on the stage map again.
 		Assert.True(GameHost.RunUntil(() => GameObject.Find("StageSelectUI") != null && GameObject.Find("Game") == null));
-		GameHost.RunFrames(2);
 		LeaveStageMap();
 	}
 
-	/// <summary>The hall's start button twice: the stage map.</summary>
+	/// <summary>The hall's start button twice: the stage map, once it has scrolled to the mission.</summary>
 	public static void OpenStageMap()
 	{
 		GameHost.Boot();
 		Click("HallUI/Camera/Panel/Anchor_Bottom/Sprite/StartButton");
 		GameHost.RunFrames(2);
 		Click("HallUI/Camera/Panel/Anchor_Bottom/Sprite/StartButton");
-		GameHost.RunFrames(2);
+		GameHost.RunFrames(2 * Application.targetFrameRate);
 	}
 
 	/// <summary>The stage map's back button, then the hall's: the hall's first view.</summary>
 	public static void LeaveStageMap()
 	{
+		// The map's scroll to the mission (2 s at most) ends first: it moves the master with it.
+		GameHost.RunFrames(2 * Application.targetFrameRate);
 		Click("StageSelectUI/Camera/Panel/Anchor_Bottom/BackButton");
 		Click("HallUI/Camera/Panel/Anchor_Bottom/Sprite/BackButton");
 		GameHost.RunFrames(2);
