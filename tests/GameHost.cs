@@ -66,6 +66,14 @@ static class GameHost
 		Thread.Sleep(1);
 	}
 
+	/// <summary>A player's tap on a shown node (path from root, "" = root): the OnClick message NGUI sends it.</summary>
+	public static void Click(GameObject root, string path)
+	{
+		Transform node = root.transform.Find(path);
+		Assert.True(node != null && node.gameObject.activeInHierarchy, root.name + "/" + path + " is not shown");
+		node.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
+
 	/// <summary>A UI prefab: nodes by slash path, ":Type" adding a widget, then the screen's script on the root.</summary>
 	public static T Prefab<T>(params string[] paths) where T : Component
 	{

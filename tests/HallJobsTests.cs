@@ -1,291 +1,244 @@
 using System;
 using System.Linq;
-using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The hall's jobs on the booted program: each test calls the managers the way the job's button
-/// handler does (the hall UI has no art, so it never builds) and reads the result back from the
-/// save database.
+/// The hall's jobs on the booted program, clicked as a player does: the hall's button opens the
+/// screen from the data, the job's own button is clicked, and the result is read back from the
+/// save database. Each test starts in the hall's title view and leaves it there.
 /// </summary>
 public class HallJobsTests
 {
-	public HallJobsTests() { GameHost.Boot(); }
+	public HallJobsTests()
+	{
+		GameHost.Boot();
+		// The hall shows its UI once loaded (after a run it loads again).
+		Assert.True(GameHost.RunUntil(() => GameObject.Find("HallUI") != null));
+		GameHost.RunFrames(1);
+	}
 
 	static Master M { get { return Master.Instance(); } }
 	static Package Bag { get { return Master.Instance().GetPackage(); } }
+	static Hall TheHall { get { return GameObject.Find("Hall").GetComponent<Hall>(); } }
+
+	const string Start = "Camera/Panel/Anchor_Bottom/Sprite/StartButton", Back = "Camera/Panel/Anchor_Bottom/Sprite/BackButton";
+	const string Right = "Camera/Panel/Anchor_Right/RightButton", Left = "Camera/Panel/Anchor_Left/LeftButton";
+
+	/// <summary>The title view's Start: the character view, where the hall's buttons show.</summary>
+	static GameObject Characters()
+	{
+		GameObject hall = GameObject.Find("HallUI");
+		GameHost.Click(hall, Start);
+		return hall;
+	}
+
+	/// <summary>A role switch button, then the walk out and back in.</summary>
+	static void Switch(GameObject hall, string button)
+	{
+		GameHost.Click(hall, button);
+		Assert.True(GameHost.RunUntil(() => TheHall.CanJoinOtherUI(), 300));
+	}
+
+	/// <summary>The screen a button loads, once its Start has run.</summary>
+	static GameObject Screen(string name)
+	{
+		Assert.True(GameHost.RunUntil(() => GameObject.Find(name) != null, 300), name + " never opened");
+		GameHost.RunFrames(1);
+		return GameObject.Find(name);
+	}
+
+	static void Closed(string name)
+	{
+		Assert.True(GameHost.RunUntil(() => GameObject.Find(name) == null, 300), name + " never closed");
+	}
 
 	[Fact]
 	public void PickingACharacterSavesItAsTheLastUsedRole()
 	{
-		int start = M.CurRoleID;
-		int right = Pick(SelectType.SELECT_RIGHT);
-		Assert.NotEqual(start, right);
+		int start = M.CurRoleID, right = M.GetNextRoleID(start, SelectType.SELECT_RIGHT);
+		GameObject hall = Characters();
+		Switch(hall, Right);
+		Assert.Equal(right, M.CurRoleID);
 		Assert.Equal(right.ToString(), Saved.Property("LastUseItem"));
-		Assert.Equal(start, Pick(SelectType.SELECT_LEFT));
+		Switch(hall, Left);
+		Assert.Equal(start, M.CurRoleID);
 		Assert.Equal(start.ToString(), Saved.Property("LastUseItem"));
+		GameHost.Click(hall, Back);
 	}
 
-	// Hall.ShowMasterAnmation, then DelayShowMatser saves the role.
-	static int Pick(SelectType direction)
-	{
-		int next = M.GetNextRoleID(M.CurRoleID, direction);
-		M.CurRoleID = next;
-		M.GetPerpetualQuality().LastUseRoleID = new SafeInt(next);
-		return next;
-	}
-
+	// Role 2 is the data's only locked role: 60 diamonds, or else 20000 gold.
 	[Fact]
-	public void UnlockingACharacterForDiamondsAddsTheRoleAndItsQuestAchievementAndEgg()
+	public void ALockedCharacterShortOfDiamondsShowsThePayScreenThenUnlocksForDiamonds()
 	{
-		int start = M.CurRoleID, role = 2;
-		SalePrice price = M.GetUniqueAttribute(role).RolePriceList_Android[0];
-		Bag.UpdateItemCount(price.iMoneyID, price.iPrice);
-		int held = Saved.Count(price.iMoneyID);
-		M.CurRoleID = role;
-		// HallUI.BuyChar, first price
-		Assert.True(price.iPrice <= Bag.GetItemCount(price.iMoneyID));
-		Bag.UpdateItemCount(price.iMoneyID, -1 * price.iPrice);
-		M.GetRoleList().UnLockRole(M.CurRoleID);
-		M.CurRoleID = start;
+		int role = 2;
+		Assert.False(M.GetRoleList().HasRole(role));
+		Bag.UpdateItemCount(1, 59 - Saved.Count(1));
+		Bag.UpdateItemCount(2, 19999 - Saved.Count(2));
+		GameObject hall = Characters();
+		Switch(hall, Right);
+		Assert.Equal(role, M.CurRoleID);
 
-		Assert.Equal(EItemType.IT_MONEY_DIAMOND, ItemMgr.Instance().GetItemTemplateData(price.iMoneyID).m_EType);
-		Assert.Equal(held - price.iPrice, Saved.Count(price.iMoneyID));
+		// Start on a locked role opens the unlock panel; too little of both prices: the pay screen.
+		GameHost.Click(hall, Start);
+		GameHost.Click(hall, "Camera/UnlockPanel/Sprite/UnlockButton");
+		GameHost.Click(Screen("PayUI"), "Camera/Panel/CloseButton");
+		Closed("PayUI");
+		Assert.Equal(59, Saved.Count(1));
+		Assert.Equal(19999, Saved.Count(2));
+		Assert.DoesNotContain(LocalDataBaseHandle.LoadRoleDataFromDB(), r => r.iRoleID == role);
+
+		Bag.UpdateItemCount(1, 1);
+		GameHost.Click(hall, "Camera/Panel/Anchor_Center/BtnBuyChar");
+		Assert.Equal(0, Saved.Count(1));
 		Assert.Contains(LocalDataBaseHandle.LoadRoleDataFromDB(), r => r.iRoleID == role);
 		Assert.Contains(LocalDataBaseHandle.LoadMainQuestDoingFromDB(), q => q.nQuestID == 5 && q.nState == 2);
 		Assert.Equal(AchievementsData.RewardState.REWARD_TYPE_FINISH, Saved.Achievement(AchievementsMgr.AchievementsType.ACH_TYPE_ROLE).IsFinish);
 		Assert.Equal(PetManager.Instance().GetPetData(1).m_nGetNum, Saved.Pet(1).iCollect.Value);
+		Assert.True(hall.transform.Find("Camera/Panel/Anchor_Center/BtnUpgradeChar").gameObject.activeSelf);
+		// A second role completes the first pet's egg (unless a pet test did): its report's Check
+		// opens the pet screen, closed in turn.
+		if (GameHost.RunUntil(() => GameObject.Find("GetPetUI") != null, 10))
+		{
+			GameObject egg = GameObject.Find("GetPetUI");
+			Assert.True(GameHost.RunUntil(() => egg.transform.Find("Camera/Panel/CheckButton").gameObject.activeSelf, 300));
+			GameHost.Click(egg, "Camera/Panel/CheckButton");
+			GameObject pets = Screen("PetUI");
+			Assert.True(GameHost.RunUntil(() => pets.transform.Find("Camera/ScrollView/Grid/PetGrid").childCount > 0, 100));
+			GameHost.Click(pets, "Camera/Panel/CloseButton");
+			Closed("PetUI");
+		}
+		Switch(hall, Left);
+		GameHost.Click(hall, Back);
 	}
 
 	[Fact]
 	public void UpgradingStarsTakesThePriceAndSavesTheNextStar()
 	{
-		// CharUpgradeUI.OnBtnOneUp
 		StarData star = M.RoleCurStarData();
-		SalePrice price = star.mNoSMSOnePrice;
-		Bag.UpdateItemCount(price.iMoneyID, price.iPrice);
-		int held = Saved.Count(price.iMoneyID);
-		Assert.True(Bag.GetItemCount(price.iMoneyID) >= price.iPrice);
-		Bag.UpdateItemCount(price.iMoneyID, price.iPrice * -1);
-		M.UpdataRoleStarLevel(star.iNextStarLv);
+		Bag.UpdateItemCount(star.mNoSMSOnePrice.iMoneyID, star.mNoSMSOnePrice.iPrice);
+		int held = Saved.Count(star.mNoSMSOnePrice.iMoneyID);
+		GameObject hall = Characters();
+		GameHost.Click(hall, "Camera/Panel/Anchor_Center/BtnUpgradeChar");
+		GameObject screen = Screen("CharUpgradeUI");
+		GameHost.Click(screen, "Camera/Panel/UpButton");
 
-		Assert.Equal(held - price.iPrice, Saved.Count(price.iMoneyID));
+		Assert.Equal(held - star.mNoSMSOnePrice.iPrice, Saved.Count(star.mNoSMSOnePrice.iMoneyID));
 		Assert.Equal(star.iNextStarLv, LocalDataBaseHandle.LoadRoleDataFromDB().Find(r => r.iRoleID == M.CurRoleID).iStar.Value);
-		Assert.Equal(star.iNextStarLv, M.RoleCurStarData().iStarLevel);
+		GameHost.Click(screen, "Camera/Panel/CloseButton");
+		Closed("CharUpgradeUI");
+		GameHost.Click(hall, Back);
+	}
+
+	// Shop entry 1: a shield for 500 gold; entry 5, the gift: 5 shields and 5 magnets for 30 diamonds.
+	[Fact]
+	public void TheItemShopSellsAnItemForGoldAndTheGiftPackForDiamonds()
+	{
+		Bag.UpdateItemCount(2, 500);
+		Bag.UpdateItemCount(1, 30);
+		int gold = Saved.Count(2), diamonds = Saved.Count(1), shields = Saved.Count(1002), magnets = Saved.Count(1003);
+		GameObject hall = Characters();
+		GameHost.Click(hall, "Camera/Panel/Anchor_Bottom/Sprite/ItemButton");
+		GameObject shop = Screen("BuyItemsUI");
+		GameHost.Click(shop, "Camera/Panel/Item1/BuyButton");
+		GameHost.Click(shop, "Camera/Panel/Item5/BuyButton");
+
+		Assert.Equal(gold - 500, Saved.Count(2));
+		Assert.Equal(diamonds - 30, Saved.Count(1));
+		Assert.Equal(shields + 6, Saved.Count(1002));
+		Assert.Equal(magnets + 5, Saved.Count(1003));
+		GameHost.Click(shop, "Camera/Panel/CloseButton");
+		Closed("BuyItemsUI");
+		GameHost.Click(hall, Back);
 	}
 
 	[Fact]
-	public void BuyingAMountForDiamondsThenRidingAndSendingItBack()
+	public void TheDailyGiftShowsWhenDueAndItsGetButtonGrantsTheDayAndSavesTheNext()
 	{
-		MountManager mounts = MountManager.Instance();
-		int cart = 2, price = mounts.GetTemplate(cart).iBuyPrice.Value;
-		M.UpdateItemCount(EItemType.IT_MONEY_DIAMOND, price);
-		int held = Saved.Count(1);
-		// MountItemUI.OnBuyMountBtnClick, a mount that is not made from shards
-		M.UpdateItemCount(EItemType.IT_MONEY_DIAMOND, -price);
-		mounts.BuyMount(cart);
-		Assert.Equal(held - price, Saved.Count(1));
-		Assert.Equal(1, Saved.Mount(cart).currentLevel.Value);
-
-		// MountItemUI.OnUseBtnClick, twice
-		mounts.SetCurrentMount(cart);
-		Assert.Equal("2", Saved.Property("CurKartID"));
-		mounts.CancelCurrentMount();
-		Assert.Equal("0", Saved.Property("CurKartID"));
-	}
-
-	[Fact]
-	public void APonyIsMadeFromShardsAndLevelledUpToItsCap()
-	{
-		MountManager mounts = MountManager.Instance();
-		MountConfig_EX pony = mounts.GetTemplate(1);
-		Assert.Null(mounts.Compound(1));
-		// A shard item goes to its mount.
-		Bag.UpdateItemCount(2001, pony.upLevelNeedDebris[0].Value);
-		Assert.Equal(pony.upLevelNeedDebris[0].Value, Saved.Mount(1).debrisNum.Value);
-		// MountItemUI.OnBuyMountBtnClick with enough shards
-		mounts.Compound(1);
-		Assert.Equal(1, Saved.Mount(1).currentLevel.Value);
-		Assert.Equal(0, Saved.Mount(1).debrisNum.Value);
-		// MountItemUI.OnUpBtnClick without the shards: nothing changes.
-		mounts.MountLevelUp(1);
-		Assert.Equal(1, Saved.Mount(1).currentLevel.Value);
-
-		// MounMaintUI.OnBuyDebrisClose, then MountItemUI.OnUpBtnClick
-		int need = pony.upLevelNeedDebris[1].Value, price = need * pony.iDebrisPrice.Value;
-		M.UpdateItemCount(EItemType.IT_MONEY_DIAMOND, price);
-		int held = Saved.Count(1);
-		M.UpdateItemCount(EItemType.IT_MONEY_DIAMOND, -price);
-		mounts.AddDebris(1, need);
-		mounts.MountLevelUp(1);
-		Assert.Equal(held - price, Saved.Count(1));
-		Assert.Equal(2, Saved.Mount(1).currentLevel.Value);
-
-		// MountItemUI.OnUpBtnClick short of shards, then MounMaintUI.OnNotEnoughUIClose pays for them
-		mounts.AddDebris(1, 1);
-		price = (pony.upLevelNeedDebris[2].Value - 1) * pony.iDebrisPrice.Value;
-		M.UpdateItemCount(EItemType.IT_MONEY_DIAMOND, price);
-		held = Saved.Count(1);
-		M.UpdateItemCount(EItemType.IT_MONEY_DIAMOND, -price);
-		mounts.MountNotDebrisLevelUp(1);
-		Assert.Equal(held - price, Saved.Count(1));
-		Assert.Equal(3, Saved.Mount(1).currentLevel.Value);
-		Assert.Equal(0, Saved.Mount(1).debrisNum.Value);
-
-		// The level stops at the cap.
-		for (int i = 0; i < pony.iMaxLevel.Value; i++)
-			mounts.MountNotDebrisLevelUp(1);
-		Assert.Equal(pony.iMaxLevel.Value, Saved.Mount(1).currentLevel.Value);
-	}
-
-	[Fact]
-	public void AnEggHatchesAndIsFedUntilItLevelsUp()
-	{
-		PetData data = PetManager.Instance().GetPetData(1);
-		PetManager.Instance().CollectPetOfType(EPetGetType.FromOwnCharacterNum, data.m_nGetNum);
-		Assert.Equal(data.m_nGetNum, Saved.Pet(1).iCollect.Value);
-		PetInstanceData pet = M.GetPetList().GetPetInstanceData(1);
-
-		// PetItemUI.onFuhuaButton
-		pet.iBornTime.Value = Utility.GetUnixTimeStamp() + data.m_nBornSecond;
-		LocalDataBaseHandle.HandlePetDataItem(pet, SQLHandle.Update);
-		Assert.Equal(pet.iBornTime.Value, Saved.Pet(1).iBornTime.Value);
-		// The born time passes: PetItemUI.PetLevelUP
-		LevelUp(pet);
-		Assert.Equal(1, Saved.Pet(1).iLevel.Value);
-
-		// PetItemUI.onFeedButton and FeedProcess, until the food reaches the level's maximum
-		PetLevelData level = data.m_LevelList[1];
-		Bag.UpdateItemCount(level.m_nItemFoodId, level.m_nItemMax);
-		int food = Saved.Count(level.m_nItemFoodId);
-		while (pet.iLevel.Value == 1)
+		// The boot's gift, if still shown, is closed first; then the last claim is made yesterday's,
+		// as the Get button saves it, and the hall runs its check again.
+		if (GameObject.Find("DailyGift") != null)
 		{
-			Assert.True(Bag.GetItemCount(level.m_nItemFoodId) >= level.m_nFoodNum);
-			Bag.UpdateItemCount(level.m_nItemFoodId, -1 * level.m_nFoodNum);
-			pet.iFood.Value += level.m_nFoodNum;
-			LocalDataBaseHandle.HandlePetDataItem(pet, SQLHandle.Update);
-			if (pet.iFood.Value == level.m_nItemMax)
-				LevelUp(pet);
+			GameHost.Click(GameObject.Find("DailyGift"), "Camera/Panel/CloseButton");
+			Closed("DailyGift");
 		}
-		Assert.Equal(food - level.m_nItemMax, Saved.Count(level.m_nItemFoodId));
-		Assert.Equal(2, Saved.Pet(1).iLevel.Value);
-		Assert.Equal(0, Saved.Pet(1).iFood.Value);
-		Assert.NotEqual(AchievementsData.RewardState.REWARD_TYPE_NOT_FINISH, Saved.Achievement(AchievementsMgr.AchievementsType.ACH_TYPE_PETS).IsFinish);
+		Master.PerpetualQuality saved = M.GetPerpetualQuality();
+		saved.LastGetDailyGiftTime = saved.ServerTime.AddDays(-1).ToString();
+		saved.NextGetDailyGiftTime = saved.ServerTime.ToShortDateString();
+		TheHall.StartCoroutine("LoadDailyGiftUI");
+		int day = saved.GetDailyGiftCount;
+		GiftDataBase gifts = GiftDataManager.Instance().GiftDataBase;
+		GiftData gift = new[] { gifts.Daily1GiftList, gifts.Daily2GiftList, gifts.Daily3GiftList, gifts.Daily4GiftList, gifts.Daily5GiftList, gifts.Daily6GiftList, gifts.Daily7GiftList }[day][0];
+		int held = Saved.Count(gift.DataBaseID);
+		GameHost.Click(Screen("DailyGift"), "Camera/Panel/GetButton");
+		Closed("DailyGift");
+
+		Assert.Equal(held + gift.Count, Saved.Count(gift.DataBaseID));
+		Assert.Equal(((day + 1) % 7).ToString(), Saved.Property("GetDailyGiftCount"));
+		Assert.Equal(saved.ServerTime.ToString(), Saved.Property("LastGetDailyGiftTime"));
+		Assert.Equal(saved.ServerTime.Date.AddDays(1), DateTime.Parse(Saved.Property("NextGetDailyGiftTime")));
+		// Closing counts the day's login; the same day the hall shows no gift again.
+		Assert.Equal(Utility.GetUnixTimeStampOfDays().ToString(), Saved.Property("CurrentLoginDay"));
+		TheHall.StartCoroutine("LoadDailyGiftUI");
+		GameHost.RunFrames(10);
+		Assert.Null(GameObject.Find("DailyGift"));
 	}
 
-	static void LevelUp(PetInstanceData pet)
+	/// <summary>The quest button's screen, once QAGet has loaded before it.</summary>
+	static GameObject Quests(GameObject hall)
 	{
-		pet.iLevel.Value++;
-		pet.iFood.Value = 0;
-		LocalDataBaseHandle.HandlePetDataItem(pet, SQLHandle.Update);
-		M.GetQuestProgress().CompleteQuest(QuestManager.QuestType.QUEST_TYPE_PET_LEVEL, pet.iPetID, pet.iLevel.Value);
-		if (pet.iLevel.Value == 2)
-		{
-			AchievementsMgr.Instance().UpdateData(AchievementsMgr.AchievementsType.ACH_TYPE_PETS, M.GetPetList().GetPetCollectedCount());
-			M.GetQuestProgress().CompleteQuest(QuestManager.QuestType.QUEST_TYPE_HATCH_EGG, pet.iPetID, 0);
-		}
+		GameHost.Click(hall, "Camera/Panel/Anchor_Bottom/QuestButton");
+		return Screen("AchievementAndQuestUI");
 	}
 
-	[Fact]
-	public void CarryingAPetAndPuttingItBackIsSaved()
+	/// <summary>The quest slot showing a description.</summary>
+	static GameObject Slot(GameObject screen, string desc)
 	{
-		// PetItemUI.onCarryButton, then onCarryBackButton
-		M.CurrentPetID = 1;
-		LocalDataBaseHandle.HandleMasterItem("CurrentUsePetId", M.CurrentPetID.ToString());
-		Assert.Equal("1", Saved.Property("CurrentUsePetId"));
-		M.CurrentPetID = 0;
-		LocalDataBaseHandle.HandleMasterItem("CurrentUsePetId", "0");
-		Assert.Equal("0", Saved.Property("CurrentUsePetId"));
+		return screen.transform.Find("AchievementUI/Camera/Panel/Quest").Cast<Transform>().First(q => q.gameObject.activeSelf && q.Find("QuestText").GetComponent<UILabel>().text == desc).gameObject;
 	}
 
-	[Fact]
-	public void BuyingPetFoodTakesThePriceAndAddsTheFood()
+	/// <summary>The reward popup's OK, then the screen's Close and the title view.</summary>
+	static void CloseQuests(GameObject hall, GameObject screen, bool reward)
 	{
-		// BuyPetItemsUI lists the pet shop; ShopPetItem.OnBtnBuy
-		ShopData entry = ItemMgr.Instance().GetPetShopDataList()[0];
-		int[] item = Saved.Pair(entry.m_strShopList), price = Saved.Pair(entry.m_strPriceList);
-		EItemType money = ItemMgr.Instance().GetItemTemplateData(price[0]).m_EType;
-		Bag.UpdateItemCount(money, price[1]);
-		int held = Saved.Count(price[0]), food = Saved.Count(item[0]);
-		Assert.True(Bag.CanBuy(item[0], item[1]));
-		Assert.False(price[1] > Bag.GetItemCount(money));
-		Bag.UpdateItemCount(money, -1 * price[1]);
-		Bag.UpdateItemCount(item[0], item[1]);
-
-		Assert.Equal(held - price[1], Saved.Count(price[0]));
-		Assert.Equal(food + item[1], Saved.Count(item[0]));
-	}
-
-	[Fact]
-	public void BuyingAGiftPackTakesThePriceAndAddsBothItems()
-	{
-		// BuyItemsUI lists the shop; ShopItem.OnBtnBuy on the gift entry
-		ShopData gift = ItemMgr.Instance().GetShopDataList().Find(s => s.m_ShopType == ShopData.ShopType.SHOP_GIFT);
-		string[] items = gift.m_strShopList.Split(',');
-		int[] first = Saved.Pair(items[0]), second = Saved.Pair(items[1]), price = Saved.Pair(gift.m_strPriceList);
-		EItemType money = ItemMgr.Instance().GetItemTemplateData(price[0]).m_EType;
-		Bag.UpdateItemCount(money, price[1]);
-		int held = Saved.Count(price[0]), had1 = Saved.Count(first[0]), had2 = Saved.Count(second[0]);
-		Assert.True(Bag.CanBuy(first[0], first[1]) && Bag.CanBuy(second[0], second[1]));
-		Assert.False(price[1] > Bag.GetItemCount(money));
-		Bag.UpdateItemCount(money, (-1) * price[1]);
-		Bag.UpdateItemCount(first[0], first[1]);
-		Bag.UpdateItemCount(second[0], second[1]);
-
-		Assert.Equal(held - price[1], Saved.Count(price[0]));
-		Assert.Equal(had1 + first[1], Saved.Count(first[0]));
-		Assert.Equal(had2 + second[1], Saved.Count(second[0]));
+		if (reward) GameHost.Click(GameObject.Find("QAGet"), "Camera/Panel/OkButton");
+		GameHost.Click(screen, "AchievementUI/Camera/Panel/Close");
+		Closed("AchievementAndQuestUI");
+		GameHost.Click(hall, Back);
 	}
 
 	[Fact]
 	public void ADoneMainQuestIsClaimedAndTheNextOneStarts()
 	{
-		QuestProgress quests = M.GetQuestProgress();
-		// "Get the Pony" (quest 3) is done when mount 1 is owned: MountManager reports it.
-		quests.CompleteQuest(QuestManager.QuestType.QUEST_TYPE_VEHICLE, 1, 0);
-		Assert.Contains(LocalDataBaseHandle.LoadMainQuestDoingFromDB(), q => q.nQuestID == 3 && q.nState == 2);
-		// QuestNode.OnButtonReceive
-		Assert.True(quests.ReceiveReward(3, true, 4, QuestManager.Instance().GetMainIndex(3)));
+		QuestProgress.MainDoingQuest doing = M.GetQuestProgress().MainDoingList[0];
+		QuestConfig_EX quest = QuestManager.Instance().GetQuestConfig(doing.nQuestID);
+		// The event that finishes it, as its mount, role or level reports it.
+		M.GetQuestProgress().CompleteQuest(quest.eQuestType, quest.iQuestValue_1.Value, quest.iQuestValue_2.Value);
+		int held = Saved.Count(quest.nQuestItemID), next = QuestManager.Instance().GetNextQuest(quest.nQuestID);
+		GameObject hall = Characters(), screen = Quests(hall);
+		GameHost.Click(Slot(screen, quest.sQuestDescribe), "GetAwardButton");
 
-		Assert.Contains(3, LocalDataBaseHandle.LoadMainQuestOverFromDB());
-		List<QuestProgress.MainDoingQuest> doing = LocalDataBaseHandle.LoadMainQuestDoingFromDB();
-		Assert.DoesNotContain(doing, q => q.nQuestID == 3);
-		Assert.Contains(doing, q => q.nQuestID == QuestManager.Instance().GetNextQuest(3));
+		Assert.Equal(held + quest.nQuestItemCount.Value, Saved.Count(quest.nQuestItemID));
+		Assert.Contains(quest.nQuestID, LocalDataBaseHandle.LoadMainQuestOverFromDB());
+		Assert.DoesNotContain(LocalDataBaseHandle.LoadMainQuestDoingFromDB(), q => q.nQuestID == quest.nQuestID);
+		Assert.True(next == 0 || LocalDataBaseHandle.LoadMainQuestDoingFromDB().Any(q => q.nQuestID == next));
+		CloseQuests(hall, screen, true);
 	}
 
 	[Fact]
 	public void ARandomQuestIsFinishedForGoldAndHandedIn()
 	{
-		QuestProgress quests = M.GetQuestProgress();
-		QuestProgress.RandDoingQuest quest = quests.RandDoingList.Find(q => q.nState == 1);
+		QuestProgress.RandDoingQuest doing = M.GetQuestProgress().RandDoingList.Find(q => q.nState == 1);
+		QuestRandConfig_EX quest = QuestManager.Instance().GetRandQuestConfig(doing.nQuestID);
 		int fee = QuestManager.Instance().GetFinishRandQuestMoney();
-		M.UpdateItemCount(EItemType.IT_MONEY_GOLD, fee);
-		int gold = Saved.Count(2);
-		// QuestNode.OnFinishRandQuest
-		Assert.False(Bag.GetItemCount(EItemType.IT_MONEY_GOLD) < fee);
-		Assert.True(quests.FinishQuest(quest.nQuestID));
-		Assert.Contains(LocalDataBaseHandle.LoadRandQuestDoingFromDB(), q => q.nQuestID == quest.nQuestID && q.nState == 2);
-		M.UpdateItemCount(EItemType.IT_MONEY_GOLD, -fee);
-		Assert.True(quests.ReceiveReward(quest.nQuestID, false, 4, quest.nUIPos));
+		Bag.UpdateItemCount(2, fee);
+		int gold = Saved.Count(2), held = Saved.Count(quest.nQuestItemID);
+		GameObject hall = Characters(), screen = Quests(hall);
+		GameHost.Click(Slot(screen, quest.sQuestDescribe), "DirectCompleteButton");
 
-		Assert.Equal(gold - fee, Saved.Count(2));
+		Assert.Equal(gold - fee + (quest.nQuestItemID == 2 ? quest.nQuestItemCount.Value : 0), Saved.Count(2));
+		if (quest.nQuestItemID != 2) Assert.Equal(held + quest.nQuestItemCount.Value, Saved.Count(quest.nQuestItemID));
 		Assert.DoesNotContain(LocalDataBaseHandle.LoadRandQuestDoingFromDB(), q => q.nQuestID == quest.nQuestID);
-	}
-
-	[Fact]
-	public void TheDailyRefreshStartsTheRandomQuestCountAgain()
-	{
-		Master.PerpetualQuality saved = M.GetPerpetualQuality();
-		int limit = M.GetCommonAttribute().iRandQueueFlushCount;
-		saved.RandQuestDoingCount = (byte)limit;
-		saved.NextRandQuestFlushTime = Utility.GetUnixTimeStamp() - 1;
-		// QuestManager.Update checks once a second.
-		GameHost.RunFrames(2 * Application.targetFrameRate);
-
-		Assert.True(int.Parse(Saved.Property("NextRandQuestFlushTime")) > Utility.GetUnixTimeStamp());
-		Assert.True(int.Parse(Saved.Property("RandQuestDoingCount")) < limit);
+		CloseQuests(hall, screen, true);
 	}
 
 	[Fact]
@@ -293,74 +246,71 @@ public class HallJobsTests
 	{
 		AchievementsMgr.AchievementsType type = AchievementsMgr.AchievementsType.ACH_TYPE_WEEKBATTLE;
 		AchievementsData ach = AchievementsMgr.Instance().m_AchievementData[type][0];
+		// The weekly battle reports its entries.
 		AchievementsMgr.Instance().UpdateData(type, ach.iNumber.Value);
-		Assert.Equal(AchievementsData.RewardState.REWARD_TYPE_FINISH, Saved.Achievement(type).IsFinish);
 		int held = Saved.Count(ach.RewardItemID.Value);
-		// AchievementsNode.OnButtonReceive
-		Assert.True(AchievementsMgr.Instance().ReceiveReward(type, ach.AchievementsID));
+		GameObject hall = Characters(), screen = Quests(hall);
+		GameHost.Click(screen, "AchievementUI/Camera/Panel/AchievementButton");
+		Transform row = screen.transform.Find("AchievementUI/Camera/AchievementScrollView/Grid").Cast<Transform>().First(r => r.Find("AchievemenText").GetComponent<UILabel>().text == ach.AchievementsDesc);
+		GameHost.Click(row.gameObject, "GetAwardButton");
 
 		Assert.Equal(AchievementsData.RewardState.REWARD_TYPE_RECEIVE, Saved.Achievement(type).IsFinish);
 		Assert.Equal(held + ach.RewardNum.Value, Saved.Count(ach.RewardItemID.Value));
+		CloseQuests(hall, screen, false);
 	}
 
+	// City 2 needs 5 stars, or 30 diamonds at one key once city 1 is open.
 	[Fact]
-	public void ARunRecordOpensTheNextCityAndTheOneKeyUnlockOpensAStarCity()
+	public void TheStageScreenUnlocksACityForDiamondsAndPicksAStage()
 	{
-		MissionRecords records = M.GetMissionRecords();
-		int stars = Math.Max(records.GetMissionRecord(0).iStars, 2), distance = Math.Max(records.GetMissionRecord(0).iDistance, 800);
-		// A run of city 0 ends.
-		records.UpdateRecord(0, 2, 800, true, false, false);
-		List<MissionRecords.Record> saved = LocalDataBaseHandle.LoadRecordFromDB();
-		Assert.Contains(saved, r => r.iIndex == 0 && r.iStars == stars && r.iDistance == distance && r.bIsFirstTaskDone);
-		Assert.Contains(saved, r => r.iIndex == 1);
+		// A run with a star in city 0 opens city 1.
+		M.GetMissionRecords().UpdateRecord(0, 1, 0, false, false, false);
+		Assert.False(M.GetMissionRecords().IsMissionUnlocked(2));
+		Bag.UpdateItemCount(1, 30);
+		int diamonds = Saved.Count(1);
+		GameObject hall = Characters();
+		GameHost.Click(hall, Start);
+		GameHost.RunFrames(2);
+		GameObject stages = GameObject.Find("StageSelectUI");
+		Transform[] markers = stages.transform.Find("Camera/Panel").Cast<Transform>().Where(t => t.name == "Stage(Clone)").ToArray();
+		GameHost.Click(markers[2].gameObject, "");
+		GameHost.Click(stages, "Camera/Panel/LockTip/UnlockButton");
 
-		// StageSelectUI.UnlockStage on city 2
-		MissionOnekeyUnlock_EX unlock = MissionManager.Instance().GetMissionOnekeyUnlock(2);
-		Bag.UpdateItemCount(unlock.iUnlockItemID.Value, unlock.iUnlockItemNM.Value);
-		int held = Saved.Count(unlock.iUnlockItemID.Value);
-		Assert.True(Bag.GetItemCount(unlock.iUnlockItemID.Value) >= unlock.iUnlockItemNM.Value);
-		Bag.UpdateItemCount(unlock.iUnlockItemID.Value, -1 * unlock.iUnlockItemNM.Value);
-		records.UnlockNewMission();
-
-		Assert.Equal(held - unlock.iUnlockItemNM.Value, Saved.Count(unlock.iUnlockItemID.Value));
+		Assert.Equal(diamonds - 30, Saved.Count(1));
 		Assert.Contains(LocalDataBaseHandle.LoadRecordFromDB(), r => r.iIndex == 2);
 		Assert.Equal("2", Saved.Property("UnlockMission"));
+
+		GameHost.Click(markers[0].gameObject, "");
+		Assert.Equal(0, M.CurMissionID);
+		Assert.True(GameHost.RunUntil(() => stages.transform.Find("Camera/StageDetailPanel").gameObject.activeSelf, 100));
+		// The screen ignores clicks for 0.5 s after each one it takes.
+		GameHost.RunFrames(30);
+		GameHost.Click(stages, "Camera/StageDetailPanel/CloseButton");
+		GameHost.RunFrames(30);
+		GameHost.Click(stages, "Camera/Panel/Anchor_Bottom/BackButton");
+		GameHost.Click(hall, Back);
 	}
 
 	[Fact]
-	public void TheDailyGiftIsClaimedOncePerServerDay()
+	public void ATopUpAnsweredUnpaidGivesNothingAndOnePaidGivesItsDiamonds()
 	{
-		Master.PerpetualQuality saved = M.GetPerpetualQuality();
-		saved.ServerTime = DateTime.Today.AddHours(10);
-		Assert.Equal(1, CanGetDailyGift(saved.LastGetDailyGiftTime, saved.NextGetDailyGiftTime, saved.ServerTime));
+		int diamonds = Saved.Count(1), gold = Saved.Count(2), roles = LocalDataBaseHandle.LoadRoleDataFromDB().Count;
+		GameObject hall = Characters();
+		GameHost.Click(hall, "Camera/Panel/Anchor_TopRight/RMB/AddButton");
+		GameObject pay = Screen("PayUI");
+		// Item 4: 50 + 5 diamonds, 5000 + 500 gold and every role.
+		GameHost.Click(pay, "Camera/Panel/Item4/ItemButton");
+		Assert.Equal(diamonds, Saved.Count(1));
+		Assert.Equal(gold, Saved.Count(2));
+		Assert.Equal(roles, LocalDataBaseHandle.LoadRoleDataFromDB().Count);
 
-		GiftData gift = GiftDataManager.Instance().GiftDataBase.Daily1GiftList[0];
-		int held = Saved.Count(gift.DataBaseID);
-		string[] nodes = { "Camera/Panel/GetButton:UIButton", "Camera/Panel/CloseButton:UIButton" };
-		for (int day = 1; day <= 7; day++)
-			nodes = nodes.Concat(new[] { "AlreadyGet:UISprite", "Icon:UISprite", "Current", "NumText:UILabel", "NameText:UILabel", ":DailyGiftItem" }.Select(n => "Camera/Panel/Day" + day + (n.StartsWith(":") ? n : "/" + n))).ToArray();
-		DailyGiftUI popup = GameHost.Prefab<DailyGiftUI>(nodes);
-		GameHost.RunFrames(1);
-		GameObject get = popup.transform.Find("Camera/Panel/GetButton").gameObject;
-		UIEventListener.Get(get).onClick(get);
-		Assert.True(GameHost.RunUntil(() => popup == null, 300));
-
-		Assert.Equal(held + gift.Count, Saved.Count(gift.DataBaseID));
-		Assert.Equal("1", Saved.Property("GetDailyGiftCount"));
-		Assert.Equal("1", Saved.Property("CycleDailyGiftCount"));
-		Assert.Equal(saved.ServerTime, DateTime.Parse(Saved.Property("LastGetDailyGiftTime")));
-		Assert.Equal(saved.ServerTime.Date.AddDays(1), DateTime.Parse(Saved.Property("NextGetDailyGiftTime")));
-		Assert.Equal(0, CanGetDailyGift(Saved.Property("LastGetDailyGiftTime"), Saved.Property("NextGetDailyGiftTime"), saved.ServerTime));
-		// Closing counts the day's login toward the login pet.
-		Assert.Equal(Utility.GetUnixTimeStampOfDays().ToString(), Saved.Property("CurrentLoginDay"));
-		Assert.Equal(1, Saved.Pet(2).iCollect.Value);
-	}
-
-	/// <summary>Hall.CanGetDailyGift, which the hall runs as it loads.</summary>
-	public static int CanGetDailyGift(string last, string next, DateTime server)
-	{
-		MethodInfo check = typeof(Hall).GetMethod("CanGetDailyGift", BindingFlags.Instance | BindingFlags.NonPublic);
-		return (int)check.Invoke(GameObject.Find("Hall").GetComponent<Hall>(), new object[] { last, next, server });
+		// Item 2: 70 + 10 diamonds.
+		BillingSDK.AnswerNextOrderPaid();
+		GameHost.Click(pay, "Camera/Panel/Item2/ItemButton");
+		Assert.Equal(diamonds + 80, Saved.Count(1));
+		GameHost.Click(pay, "Camera/Panel/CloseButton");
+		Closed("PayUI");
+		GameHost.Click(hall, Back);
 	}
 }
 

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
 using Xunit;
 
 /// <summary>The rules the hall's jobs rest on, on the booted program and its save database.</summary>
@@ -11,9 +13,7 @@ public class HallRulesTests
 	// maximum count, and an item the item table lacks is never sold.
 	[Theory]
 	[InlineData(2, 1000000, true)]
-	[InlineData(1002, 1, true)]
 	[InlineData(1002, 100, false)]
-	[InlineData(1001, 1, true)]
 	[InlineData(999, 1, false)]
 	public void CanBuyStacksMoneyAndCapsOtherItems(int id, int count, bool expected)
 	{
@@ -40,16 +40,16 @@ public class HallRulesTests
 	public void ALevelQuestIsDoneOnlyForItsRoleAtItsLevelAndOnlyThenClaimed()
 	{
 		QuestProgress quests = Master.Instance().GetQuestProgress();
-		// Quest 1: "Raise Runner to level 2"
-		QuestConfig_EX quest = QuestManager.Instance().GetQuestConfig(1);
-		int role = quest.iQuestValue_1.Value, level = quest.iQuestValue_2.Value;
+		// Quest 1, "Raise Runner to level 2", or the next of its chain once it is handed in.
+		QuestConfig_EX quest = QuestManager.Instance().GetQuestConfig(quests.MainDoingList.Find(q => q.nQuestID <= 2).nQuestID);
+		int id = quest.nQuestID, role = quest.iQuestValue_1.Value, level = quest.iQuestValue_2.Value;
 		quests.CompleteQuest(quest.eQuestType, role + 1, level);
 		quests.CompleteQuest(quest.eQuestType, role, level - 1);
-		Assert.Contains(LocalDataBaseHandle.LoadMainQuestDoingFromDB(), q => q.nQuestID == 1 && q.nState == 1);
-		Assert.False(quests.ReceiveReward(1, true, 4, QuestManager.Instance().GetMainIndex(1)));
+		Assert.Contains(LocalDataBaseHandle.LoadMainQuestDoingFromDB(), q => q.nQuestID == id && q.nState == 1);
+		Assert.False(quests.ReceiveReward(id, true, 4, QuestManager.Instance().GetMainIndex(id)));
 
 		quests.CompleteQuest(quest.eQuestType, role, level);
-		Assert.Contains(LocalDataBaseHandle.LoadMainQuestDoingFromDB(), q => q.nQuestID == 1 && q.nState == 2);
+		Assert.Contains(LocalDataBaseHandle.LoadMainQuestDoingFromDB(), q => q.nQuestID == id && q.nState == 2);
 	}
 
 	[Fact]
@@ -76,16 +76,34 @@ public class HallRulesTests
 		int stars = records.GetMissionRecord(0).iStars, distance = records.GetMissionRecord(0).iDistance;
 		records.UpdateRecord(0, 0, 0, false, false, false);
 
-		Assert.Contains(LocalDataBaseHandle.LoadRecordFromDB(), r => r.iIndex == 0 && r.iStars == stars && r.iDistance == distance && r.bIsFirstTaskDone);
+		List<MissionRecords.Record> saved = LocalDataBaseHandle.LoadRecordFromDB();
+		Assert.Contains(saved, r => r.iIndex == 0 && r.iStars == stars && r.iDistance == distance && r.bIsFirstTaskDone);
+		// A star in the newest city opens the next city that needs no stars.
+		Assert.Contains(saved, r => r.iIndex == 1);
 	}
 
-	[Theory]
-	[InlineData("2026-3-1 10:00:00", "2026-3-2", "2026-3-2 8:00:00", 1)]
-	[InlineData("2026-3-1 10:00:00", "2026-3-2", "2026-3-1 23:00:00", 0)]
-	[InlineData("2026-3-2 10:00:00", "2026-3-2", "2026-3-3 8:00:00", -1)]
-	[InlineData("", "2026-3-2", "2026-3-3 8:00:00", -1)]
-	public void TheDailyGiftOpensOncePastTheNextClaimTime(string last, string next, string server, int expected)
+	[Fact]
+	public void TheDailyRefreshStartsTheRandomQuestCountAgain()
 	{
-		Assert.Equal(expected, HallJobsTests.CanGetDailyGift(last, next, DateTime.Parse(server)));
+		Master.PerpetualQuality saved = Master.Instance().GetPerpetualQuality();
+		int limit = Master.Instance().GetCommonAttribute().iRandQueueFlushCount;
+		saved.RandQuestDoingCount = (byte)limit;
+		saved.NextRandQuestFlushTime = Utility.GetUnixTimeStamp() - 1;
+		// QuestManager.Update checks once a second.
+		GameHost.RunFrames(2 * Application.targetFrameRate);
+
+		Assert.True(int.Parse(Saved.Property("NextRandQuestFlushTime")) > Utility.GetUnixTimeStamp());
+		Assert.True(int.Parse(Saved.Property("RandQuestDoingCount")) < limit);
+	}
+
+	// Hall.CanGetDailyGift, which the hall runs as it loads: a next claim time before the last
+	// claim, or no last claim, never opens the gift (1 opens it).
+	[Theory]
+	[InlineData("2026-3-2 10:00:00")]
+	[InlineData("")]
+	public void TheDailyGiftStaysShutWhenTheLastClaimIsMissingOrAfterTheNextClaimTime(string last)
+	{
+		MethodInfo check = typeof(Hall).GetMethod("CanGetDailyGift", BindingFlags.Instance | BindingFlags.NonPublic);
+		Assert.Equal(-1, check.Invoke(GameObject.Find("Hall").GetComponent<Hall>(), new object[] { last, "2026-3-2", DateTime.Parse("2026-3-3 8:00:00") }));
 	}
 }

@@ -17,6 +17,8 @@ public class UIToggle : MonoBehaviour
 
 	void OnEnable() { s_Enabled.Add(this); }
 	void OnDisable() { s_Enabled.Remove(this); }
+	// A tap flips it; one of a group stays on when tapped again.
+	void OnClick() { if (group == 0 || !mValue) value = !mValue; }
 
 	public bool value
 	{
