@@ -329,9 +329,6 @@ static class Saved
 		return LocalDataBaseHandle.LoadMasterPropertiesFromDB().TryGetValue(name, out value) ? value : null;
 	}
 
-	public static MountInstance Mount(int id) { return LocalDataBaseHandle.LoadMountDataFromDB().Find(m => m.iMountID == id); }
 	public static PetInstanceData Pet(int id) { return LocalDataBaseHandle.LoadPetDataFromDB().Find(p => p.iPetID == id); }
 	public static AchievementsData Achievement(AchievementsMgr.AchievementsType type) { return LocalDataBaseHandle.LoadAchievementsDB()[type][0]; }
-	/// <summary>"id:count" as the shop strings hold it.</summary>
-	public static int[] Pair(string text) { return Array.ConvertAll(text.Split(':'), int.Parse); }
 }
