@@ -73,26 +73,4 @@ static class GameHost
 		Assert.True(node != null && node.gameObject.activeInHierarchy, root.name + "/" + path + " is not shown");
 		node.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 	}
-
-	/// <summary>A UI prefab: nodes by slash path, ":Type" adding a widget, then the screen's script on the root.</summary>
-	public static T Prefab<T>(params string[] paths) where T : Component
-	{
-		GameObject root = new GameObject(typeof(T).Name);
-		foreach (string path in paths)
-		{
-			string[] parts = path.Split(':');
-			GameObject node = root;
-			foreach (string name in parts[0].Split('/'))
-				node = node.transform.Find(name) != null ? node.transform.Find(name).gameObject : Node(node, name);
-			if (parts.Length > 1) node.AddComponent(parts[1]);
-		}
-		return root.AddComponent<T>();
-	}
-
-	public static GameObject Node(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
 }

@@ -267,9 +267,7 @@ public class MountPetWeekJobsTests
 	/// <summary>NGUI's click on a shown button of a screen.</summary>
 	static void Click(GameObject screen, string path)
 	{
-		GameObject button = screen.transform.Find(path).gameObject;
-		Assert.True(button.activeInHierarchy, path + " is not shown");
-		button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		GameHost.Click(screen, path);
 		GameHost.RunFrames(1);
 	}
 
