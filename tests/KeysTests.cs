@@ -33,6 +33,33 @@ public class KeysTests
 	}
 
 	[Fact]
+	public void TheBackKeyPausesARun()
+	{
+		using (TheRun run = TheRun.Start())
+		{
+			Input.SetKey(KeyCode.Escape, true);
+			run.Frames(1);
+			Input.SetKey(KeyCode.Escape, false);
+			Assert.True(run.Until(() => GameObject.Find("PauseUI") != null && Time.timeScale == 0, 30), "the run never paused");
+		}
+	}
+
+	[Fact]
+	public void KeyAStartsThePlaneInARun()
+	{
+		using (TheRun run = TheRun.Start())
+		{
+			Input.SetKey(KeyCode.A, true);
+			run.Frames(1);
+			Input.SetKey(KeyCode.A, false);
+			Assert.NotNull(run.Buffers.GetBuffer(BufferType.BUF_AIRPLANE));
+			float y = run.Master.transform.position.y;
+			run.Frames(45);
+			Assert.True(run.Master.transform.position.y > y + 1, "the runner never took off");
+		}
+	}
+
+	[Fact]
 	public void TheSplashScreenFadesInWaitsAndFadesOut()
 	{
 		GameHost.Boot();
