@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -21,11 +22,12 @@ sealed class TheRun : IDisposable
 	public BufferController Buffers { get { return Master.GetComponent<BufferController>(); } }
 	public Transform Runner { get { return Master.transform.parent; } }
 
-	/// <summary>Mission 0: its marker on the stage map, then the detail panel's Go.</summary>
-	public static TheRun Start()
+	/// <summary>A mission (0 unless given): its marker on the stage map, then the detail panel's Go.</summary>
+	public static TheRun Start(int mission = 0)
 	{
 		OpenStageMap();
-		Click("StageSelectUI/Camera/Panel/Stage(Clone)");
+		Transform panel = GameObject.Find("StageSelectUI/Camera/Panel").transform;
+		panel.Cast<Transform>().Where(t => t.name == "Stage(Clone)").ElementAt(mission).gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		Assert.True(GameHost.RunUntil(() => GameObject.Find("StageSelectUI/Camera/StageDetailPanel/GoButton") != null, 60));
 		Click("StageSelectUI/Camera/StageDetailPanel/GoButton");
 		TheRun run = new TheRun();
