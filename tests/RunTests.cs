@@ -7,10 +7,10 @@ using Xunit;
 /// A run of the first mission as a player starts it in the hall the program built: the hall's
 /// start button twice (the stage map), then the mission's marker and the detail panel's Go,
 /// through Hall.LoadGameLevel into the Game scene. The engine simulates no physics, so while the
-/// run's frames go the runner's trigger meets each road object whose box it enters, once, as
-/// physics would send it. Disposing ends the run from where it is (the death screen's close
-/// button, or the pause screen's quit while the HUD is up), then the report's stage button and
-/// the back buttons lead to the hall's first view.
+/// run's frames go the runner's trigger meets each road object whose box it enters, once (a moving
+/// one each time it enters it again), as physics would send it. Disposing ends the run from where
+/// it is (the death screen's close button, or the pause screen's quit while the HUD is up), then
+/// the report's stage button and the back buttons lead to the hall's first view.
 /// </summary>
 sealed class TheRun : IDisposable
 {
@@ -21,11 +21,13 @@ sealed class TheRun : IDisposable
 	public BufferController Buffers { get { return Master.GetComponent<BufferController>(); } }
 	public Transform Runner { get { return Master.transform.parent; } }
 
-	/// <summary>Mission 0: its marker on the stage map, then the detail panel's Go.</summary>
-	public static TheRun Start()
+	/// <summary>A mission (0 by default): its marker on the stage map, then the detail panel's Go.</summary>
+	public static TheRun Start(int mission = 0)
 	{
 		OpenStageMap();
-		Click("StageSelectUI/Camera/Panel/Stage(Clone)");
+		int i = 0;
+		foreach (Transform marker in GameObject.Find("StageSelectUI/Camera/Panel").transform)
+			if (marker.name == "Stage(Clone)" && i++ == mission) marker.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		Assert.True(GameHost.RunUntil(() => GameObject.Find("StageSelectUI/Camera/StageDetailPanel/GoButton") != null, 60));
 		Click("StageSelectUI/Camera/StageDetailPanel/GoButton");
 		TheRun run = new TheRun();
@@ -87,16 +89,24 @@ sealed class TheRun : IDisposable
 		Until(() => false, frames);
 	}
 
-	// The trigger messages of both sides, for the road's boxes that now hold the runner's middle.
+	// The trigger messages of both sides, for the road's boxes that now hold the runner's middle:
+	// a box on the road once, a dynamic sprite's (a thing that moves: Road.s_DynamicRootNode) each
+	// time the runner comes into it again.
 	void Contacts()
 	{
 		GameObject master = Master, road = GameObject.Find("Road");
 		if (Time.timeScale == 0 || road == null || master.GetComponent<MasterCollision>() == null) return;
 		Vector3 at = master.transform.position + Vector3.up * 0.5f;
-		foreach (BoxCollider box in road.GetComponentsInChildren<BoxCollider>())
+		List<BoxCollider> boxes = new List<BoxCollider>(road.GetComponentsInChildren<BoxCollider>());
+		int firstMoving = boxes.Count;
+		if (Road.s_DynamicRootNode != null) boxes.AddRange(Road.s_DynamicRootNode.GetComponentsInChildren<BoxCollider>());
+		for (int i = 0; i < boxes.Count; i++)
 		{
+			BoxCollider box = boxes[i];
 			Vector3 p = box.transform.InverseTransformPoint(at) - box.center;
-			if (box.enabled && Mathf.Abs(p.x) * 2 < box.size.x && Mathf.Abs(p.y) * 2 < box.size.y && Mathf.Abs(p.z) * 2 < box.size.z && m_Met.Add(box))
+			bool inside = box.enabled && Mathf.Abs(p.x) * 2 < box.size.x && Mathf.Abs(p.y) * 2 < box.size.y && Mathf.Abs(p.z) * 2 < box.size.z;
+			if (!inside && i >= firstMoving) m_Met.Remove(box);
+			if (inside && m_Met.Add(box))
 			{
 				master.SendMessage("OnTriggerEnter", box, SendMessageOptions.DontRequireReceiver);
 				box.SendMessage("OnTriggerEnter", master.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
