@@ -200,39 +200,45 @@ public class MountPetWeekJobsTests
 	}
 
 	[Fact]
-	public void AWeeklyRunStartsFromTheWeeklyBattleAndItsScoreReachesTheServer()
+	public void AWeeklyRunOfTheWeeksMissionEndsInAReportThatSubmitsItsScore()
 	{
 		Named();
-		// This week's map: the city whose road the data holds.
-		GameHost.Server.Stage = 0;
-		int runs = Master.Instance().GetPerpetualQuality().TotalEnterWeekBattleTimes.Value;
+		uint me = SocketMessageSendCenter.AccountID;
+		int runs = Master.Instance().GetPerpetualQuality().TotalEnterWeekBattleTimes.Value, played = WeeklyQuest().iQuestValue_1.Value;
 		HallStart();
-		Click(WeeklyBattle("WeeklyBattleUI"), "Camera/Panel/StartButton");
+		GameObject week = WeeklyBattle("WeeklyBattleUI");
+		// The week's score levels, as the server answered the screen.
+		uint[] levels = Week(me).levels;
+		Click(week, "Camera/Panel/StartButton");
 		Assert.True(GameHost.RunUntil(() => Engine.LoadedLevelName == "Game", 600), "no run");
 		Assert.Equal(GameMode.GAME_MODE_WEEK, Master.Instance().GetTemporaryQuality().emGameMode);
-		Assert.Equal(0, Master.Instance().CurMissionID);
-		GameObject game = Opened("GameUI");
-		ActionController runner = GameObject.FindGameObjectWithTag("Master").GetComponent<ActionController>();
-		Assert.True(GameHost.RunUntil(() => runner.IsRunning(), 600), "the runner never ran");
-		GameHost.RunFrames(Application.targetFrameRate);
+		Assert.Equal((int)GameHost.Server.Stage, Master.Instance().CurMissionID);
+		TheRun run = new TheRun();
+		Assert.True(run.Until(() => GameObject.Find("GameUI") != null && run.Action.IsRunning()), "the runner never ran");
 
-		// The pause screen's Quit ends the run: the report submits the score, its Quit goes back.
-		Click(game, "Camera/Panel/Anchor_TopLeft/PauseButton");
-		Click(Opened("PauseUI"), "Camera/Panel/Quit");
+		// Into the road's stone in the left lane; the death screen's close opens the report.
+		run.Swipe(-200, 0);
+		Assert.True(run.Until(() => Master.Instance().GetTemporaryQuality().bIsDead), "the runner never died");
+		Assert.True(run.Until(() => GameObject.Find("GameLevelOverUI/Camera/Panel") != null, 300), "no death screen");
+		TheRun.Click("GameLevelOverUI/Camera/Panel/CloseButton");
 		GameObject report = Opened("GameReportUI"), quit = report.transform.Find("Camera/Panel/QuitButton").gameObject;
 		Assert.True(GameHost.RunUntil(() => quit.activeInHierarchy, 600), "the report has no way out");
 		GameHost.RunFrames(3 * Application.targetFrameRate);
-		string score = report.transform.Find("Camera/Panel/Score").GetComponent<UILabel>().text;
-		Assert.NotEqual("0", score);
+		int score = int.Parse(report.transform.Find("Camera/Panel/Score").GetComponent<UILabel>().text);
+		Assert.True(score > 0);
+		// The server keeps it as the account's best of the week; the report ranks it by the first
+		// level it reaches (100%, 90%, ... of the week's runners; 1% below them all).
+		Assert.Equal((uint)score, Week(me).score);
+		int reached = Array.FindIndex(levels, level => score >= level);
+		string rank = string.Format(StringManager.Instance().GetStringData(20), reached < 0 ? 1 : 100 - 10 * reached);
+		Assert.Equal(rank, report.transform.Find("Camera/Panel/ScoreInEarth").GetComponent<UILabel>().text);
+
 		Click(report, "Camera/Panel/QuitButton");
 		Assert.True(GameHost.RunUntil(() => Engine.LoadedLevelName == "Hall", 600), "not back in the hall");
 		Assert.Equal((runs + 1).ToString(), Property("TotalEnterWeekBattleTimes"));
-
+		Assert.Equal(played + 1, WeeklyQuest().iQuestValue_1.Value);
 		// The hall comes back in its character view.
-		GameObject week = WeeklyBattle("WeeklyBattleUI");
-		Assert.Equal(score, week.transform.Find("Camera/Panel/MyRank/Score").GetComponent<UILabel>().text);
-		CloseWeeklyBattle(week);
-		GameHost.Server.Stage = 1;
+		Click(HallUI, "Camera/Panel/Anchor_Bottom/Sprite/BackButton");
 	}
 
 	// --- clicks on the screens ---
@@ -374,6 +380,23 @@ public class MountPetWeekJobsTests
 	static void Rename(uint account, string name) { Raw(20017, w => { w.Write(account); RawString(w, name); }); }
 	static void Score(uint account, uint score, int week) { Raw(20016, w => { w.Write(account); w.Write(score); w.Write((uint)week); }); }
 
+	/// <summary>The server's week info for an account: its own row's score and the ten score levels.</summary>
+	static (uint score, uint[] levels) Week(uint account)
+	{
+		BinaryReader r = new BinaryReader(new MemoryStream(Raw(20020, w => w.Write(account))));
+		r.ReadBytes(16);
+		r.ReadBytes(r.ReadUInt16());
+		uint score = 0;
+		for (int rows = r.ReadInt16(); rows > 0; rows--)
+		{
+			r.ReadBytes(r.ReadUInt16() + 4);
+			score = r.ReadUInt32();
+		}
+		uint[] levels = new uint[r.ReadInt16()];
+		for (int i = 0; i < levels.Length; i++) levels[i] = r.ReadUInt32();
+		return (score, levels);
+	}
+
 	static void RawString(BinaryWriter w, string value)
 	{
 		byte[] bytes = Encoding.UTF8.GetBytes(value);
@@ -417,6 +440,12 @@ public class MountPetWeekJobsTests
 
 	/// <summary>"id:count" as the shop strings hold it.</summary>
 	static int[] Pair(string text) { return Array.ConvertAll(text.Split(':'), int.Parse); }
+
+	/// <summary>The main quest of weekly battles played, as saved.</summary>
+	static QuestProgress.MainDoingQuest WeeklyQuest()
+	{
+		return LocalDataBaseHandle.LoadMainQuestDoingFromDB().Find(q => QuestManager.Instance().GetQuestConfig(q.nQuestID).eQuestType == QuestManager.QuestType.QUEST_TYPE_WEEKACTIVE_COUNT);
+	}
 
 	static MountInstance Mount(int id) { return LocalDataBaseHandle.LoadMountDataFromDB().Find(m => m.iMountID == id); }
 	static PetInstanceData Pet(int id) { return LocalDataBaseHandle.LoadPetDataFromDB().Find(p => p.iPetID == id); }
