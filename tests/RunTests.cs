@@ -21,10 +21,15 @@ sealed class TheRun : IDisposable
 	public BufferController Buffers { get { return Master.GetComponent<BufferController>(); } }
 	public Transform Runner { get { return Master.transform.parent; } }
 
-	/// <summary>Mission 0: its marker on the stage map, then the detail panel's Go.</summary>
-	public static TheRun Start()
+	/// <summary>
+	/// Mission 0: its marker on the stage map, then the detail panel's Go. The road's guide stops
+	/// the first run (the save's guide step 0) for its swipes: unless the caller keeps it, the save
+	/// is past it, as a player's after the first run.
+	/// </summary>
+	public static TheRun Start(bool guide = false)
 	{
 		OpenStageMap();
+		if (!guide && global::Master.Instance().GuideStep <= 0) global::Master.Instance().GuideStep = 1;
 		Click("StageSelectUI/Camera/Panel/Stage(Clone)");
 		Assert.True(GameHost.RunUntil(() => GameObject.Find("StageSelectUI/Camera/StageDetailPanel/GoButton") != null, 60));
 		Click("StageSelectUI/Camera/StageDetailPanel/GoButton");

@@ -124,6 +124,14 @@ public class GuideTrigger : MonoBehaviour
                 Master.Instance().GuideStep = 1;
                 break;
         }
+
+        // Item and Travel wait for no swipe: their finger guiding ends here, or the pause screen
+        // would never give time back for the rest of the run.
+        if (!m_bStop)
+        {
+            Game.s_bIsFingerGuiding = false;
+            m_action.FingerHandleEvent -= OnFingerHandle;
+        }
     }
 
     /// <summary>
