@@ -49,7 +49,7 @@ public class RoadContentTests : IDisposable
 	[Fact]
 	public void EachCameraTriggerMovesTheCameraAndGivesItBack()
 	{
-		using (TheRun run = TheRun.Start(2))
+		using (TheRun run = TheRun.Start(mission: 2))
 		{
 			Assert.Equal(2, M.CurMissionID);
 			Animator camera = GameObject.Find("CameraRoot").GetComponent<Animator>();
@@ -64,7 +64,7 @@ public class RoadContentTests : IDisposable
 	[Fact]
 	public void TheThiefRobsTheCoinsAndPaysThemBackTwiceWhenCaught()
 	{
-		using (TheRun run = TheRun.Start(2))
+		using (TheRun run = TheRun.Start(mission: 2))
 		{
 			Transform tips = GameObject.Find("GameUI/Camera/Panel/Anchor_Center/Robber").transform;
 			Assert.True(run.Until(() => Dynamic("Thief/Goblin") != null), "no thief");
@@ -90,7 +90,7 @@ public class RoadContentTests : IDisposable
 	public void TheTrapsAndTheAbyssCostALifeOrArePassedByTheRightSwipe()
 	{
 		M.UpdateItemCount(EItemType.IT_MONEY_DIAMOND, M.GetCommonAttribute().iReviveCost);
-		using (TheRun run = TheRun.Start(2))
+		using (TheRun run = TheRun.Start(mission: 2))
 		{
 			Transform runner = run.Runner;
 			run.Swipe(-200, 0);
@@ -129,7 +129,7 @@ public class RoadContentTests : IDisposable
 	[Fact]
 	public void TheBossSendsMonstersAndTheWeaponBeatsIt()
 	{
-		using (TheRun run = TheRun.Start(2))
+		using (TheRun run = TheRun.Start(mission: 2))
 		{
 			Animator camera = GameObject.Find("CameraRoot").GetComponent<Animator>();
 			HashSet<Collider> met = new HashSet<Collider>();

@@ -21,10 +21,15 @@ sealed class TheRun : IDisposable
 	public BufferController Buffers { get { return Master.GetComponent<BufferController>(); } }
 	public Transform Runner { get { return Master.transform.parent; } }
 
-	/// <summary>A mission (0 by default): its marker on the stage map, then the detail panel's Go.</summary>
-	public static TheRun Start(int mission = 0)
+	/// <summary>
+	/// A mission (0 by default): its marker on the stage map, then the detail panel's Go. The road's
+	/// guide stops the first run (the save's guide step 0) for its swipes: unless the caller keeps
+	/// it, the save is past it, as a player's after the first run.
+	/// </summary>
+	public static TheRun Start(bool guide = false, int mission = 0)
 	{
 		OpenStageMap();
+		if (!guide && global::Master.Instance().GuideStep <= 0) global::Master.Instance().GuideStep = 1;
 		int i = 0;
 		foreach (Transform marker in GameObject.Find("StageSelectUI/Camera/Panel").transform)
 			if (marker.name == "Stage(Clone)" && i++ == mission) marker.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
