@@ -28,7 +28,7 @@ public class RunSkillsTests
 		TemplateData plane = ItemMgr.Instance().GetItemTemplateData(1001);
 		M.GetPackage().UpdateItemCount(1001, 1);
 		int planes = Saved.Count(1001);
-		using (TheRun run = TheRun.Start(1))
+		using (TheRun run = TheRun.Start(mission: 1))
 		{
 			Transform avatar = run.Master.transform.Find("Avatar"), cameraRoot = GameObject.Find("CameraRoot").transform;
 			TheRun.Click("GameUI/Camera/Panel/Anchor_BottomRight/Airplane");
@@ -66,7 +66,7 @@ public class RunSkillsTests
 	public void TheRightLanesSpeedPadPigAndTreasureBoxEachStartWorkAndEnd()
 	{
 		int rides = int.Parse(Saved.Property("TotalRideTimes") ?? "0");
-		using (TheRun run = TheRun.Start(1))
+		using (TheRun run = TheRun.Start(mission: 1))
 		{
 			Run runner = run.Master.GetComponent<Run>();
 			run.Swipe(200, 0);
@@ -135,7 +135,7 @@ public class RunSkillsTests
 		Assert.Equal("2", Saved.Property("CurKartID"));
 		M.CurrentPetID = 3;
 		PetData kitty = PetManager.Instance().GetPetData(3);
-		using (TheRun run = TheRun.Start(1))
+		using (TheRun run = TheRun.Start(mission: 1))
 		{
 			// The cart: under the runner and shown once it runs, with its life and its score for each coin.
 			int lives = M.GetRoleList().GetRoleData(M.CurRoleID).iStar.Value + (int)MountManager.Instance().GetMountAttributeOneValue(2);
@@ -171,7 +171,7 @@ public class RunSkillsTests
 	{
 		PetData bunny = PetManager.Instance().GetPetData(2);
 		M.CurrentPetID = 2;
-		using (TheRun run = TheRun.Start(1))
+		using (TheRun run = TheRun.Start(mission: 1))
 		{
 			float start = Time.time;
 			Assert.True(run.Until(() => run.Buffers.GetBuffer(BufferType.BUF_PET_ADD_SCORE) != null, (bunny.m_nSkillConditionNum + 1) * Fps));
@@ -207,7 +207,7 @@ public class RunSkillsTests
 		save.RoleList.GetRoleData(2).iStar.Value = 3;
 		SwitchRole("Camera/Panel/Anchor_Right/RightButton");
 		int seconds = Array.Find(SkillManger.Instance().GetSkillData(SkillType.SKILL_SPURT).mSkillLevel, l => l.iStar == 3).iValue;
-		using (TheRun run = TheRun.Start(1))
+		using (TheRun run = TheRun.Start(mission: 1))
 		{
 			Assert.Equal(2, M.CurRoleID);
 			// Into the stones of the left lane: the death ends in the spurt, invincible for the skill's time.
