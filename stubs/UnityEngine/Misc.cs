@@ -271,23 +271,29 @@ namespace UnityEngine
 	}
 
 	// No animation playback: the parameters are kept, and a trigger names the state that is
-	// entered; a state lasts one second of game time. As the game's avatar controller does, a
-	// death bool (Die1-4) enters its death state (Dead1-4), which no trigger leaves until the bool
-	// is cleared.
+	// entered; a state lasts one second of game time. The controller's bool transitions come from
+	// the data ("bool:state", e.g. "Die1:Dead1"): the bool turned on enters its state, which no
+	// trigger leaves until the bool is turned off again.
 	public class Animator : Behaviour
 	{
+		[SerializeField] List<string> m_BoolStates = new List<string>();
 		readonly Dictionary<string, object> m_Params = new Dictionary<string, object>();
 		string m_State = string.Empty;
 		float m_StateTime;
-		bool m_Dead;
+		bool m_Held;
 		public bool GetBool(string name) { object v; return m_Params.TryGetValue(name, out v) && (bool)v; }
 		public void SetBool(string name, bool value)
 		{
+			bool was = GetBool(name);
 			m_Params[name] = value;
-			if (name.StartsWith("Die")) { m_Dead = false; SetTrigger(value ? "Dead" + name.Substring(3) : string.Empty); m_Dead = value; }
+			string state = m_BoolStates.Find(x => x.StartsWith(name + ":"));
+			if (state == null || was == value) return;
+			m_Held = false;
+			SetTrigger(value ? state.Substring(name.Length + 1) : string.Empty);
+			m_Held = value;
 		}
 		public void SetInteger(string name, int value) { m_Params[name] = value; }
-		public void SetTrigger(string name) { if (!m_Dead) { m_State = name; m_StateTime = Time.time; } }
+		public void SetTrigger(string name) { if (!m_Held) { m_State = name; m_StateTime = Time.time; } }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			return new AnimatorStateInfo { m_Name = m_State, normalizedTime = Time.time - m_StateTime };
