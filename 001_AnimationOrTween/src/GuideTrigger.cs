@@ -125,8 +125,7 @@ public class GuideTrigger : MonoBehaviour
                 break;
         }
 
-        // Item and Travel wait for no swipe: their finger guiding ends here, or the pause screen
-        // would never give time back for the rest of the run.
+        // Item and Travel wait for no swipe, so their finger guiding ends here.
         if (!m_bStop)
         {
             Game.s_bIsFingerGuiding = false;
