@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -132,17 +131,15 @@ public class RoadContentTests : IDisposable
 		using (TheRun run = TheRun.Start(mission: 2))
 		{
 			Animator camera = GameObject.Find("CameraRoot").GetComponent<Animator>();
-			HashSet<Collider> met = new HashSet<Collider>();
-			Func<Func<bool>, Func<bool>> fight = done => () => { BossContacts(met); return done(); };
 			GameObject boss = null;
 			Assert.True(run.Until(() => (boss = Dynamic("RoadBoss/Boss")) != null), "no boss");
 			Assert.True(camera.GetBool("Boss1"));
-			Assert.True(run.Until(fight(() => GameObject.Find("Pig02Boss") != null), 200), "no monster");
+			Assert.True(run.Until(() => GameObject.Find("Pig02Boss") != null, 200), "no monster");
 			Assert.True(run.Action.IsReverseFingerHorizontal);
-			Assert.True(run.Until(fight(() => M.CurBeatBoss == 1), 200), "no hit");
-			Assert.True(run.Until(fight(() => GameObject.Find("Pig02Boss") == null), 200));
+			Assert.True(run.Until(() => M.CurBeatBoss == 1, 200), "no hit");
+			Assert.True(run.Until(() => GameObject.Find("Pig02Boss") == null, 200));
 			int score = M.CurScore;
-			Assert.True(run.Until(fight(() => M.IsKillBoss), 300), "never beaten");
+			Assert.True(run.Until(() => M.IsKillBoss, 300), "never beaten");
 			Assert.True(M.CurScore >= score + M.GetCommonAttribute().iBossScore);
 			run.Frames(2);
 			Assert.False(camera.GetBool("Boss1"));
@@ -153,26 +150,6 @@ public class RoadContentTests : IDisposable
 			Assert.NotNull(run.Buffers.GetBuffer(BufferType.BUF_GOD));
 			Assert.False(run.Action.IsReverseFingerHorizontal);
 			Assert.True(run.Until(() => GameObject.Find("Road/4") != null, 600), "the road never left the boss's loop");
-		}
-	}
-
-	// No physics here: the boss meets the road's boxes and the thrown axe as its middle enters them,
-	// once each, as TheRun's runner does.
-	static void BossContacts(HashSet<Collider> met)
-	{
-		GameObject boss = Dynamic("RoadBoss/Boss"), axe = GameObject.Find("Axe");
-		if (boss == null || Time.timeScale == 0) return;
-		Vector3 at = boss.transform.position + Vector3.up;
-		List<BoxCollider> boxes = new List<BoxCollider>(GameObject.Find("Road").GetComponentsInChildren<BoxCollider>());
-		if (axe != null) boxes.Add(axe.GetComponent<BoxCollider>());
-		foreach (BoxCollider box in boxes)
-		{
-			Vector3 p = box.transform.InverseTransformPoint(at) - box.center;
-			if (box.enabled && Mathf.Abs(p.x) * 2 < box.size.x && Mathf.Abs(p.y) * 2 < box.size.y && Mathf.Abs(p.z) * 2 < box.size.z && met.Add(box))
-			{
-				boss.SendMessage("OnTriggerEnter", box, SendMessageOptions.DontRequireReceiver);
-				box.SendMessage("OnTriggerEnter", boss.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
-			}
 		}
 	}
 }

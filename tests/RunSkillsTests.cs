@@ -156,7 +156,7 @@ public class RunSkillsTests
 			GameObject timer = GameObject.Find("GameUI/Camera/Panel/Anchor_Center/Skill/PetAddLife");
 			Assert.Equal(string.Format("00:{0:00}", kitty.m_nSkillConditionNum - 1), timer.GetComponent<UILabel>().text);
 			Assert.True(run.Until(() => M.CurLife == lives, (kitty.m_nSkillConditionNum + 1) * Fps));
-			Assert.InRange(Time.time - hit, kitty.m_nSkillConditionNum, kitty.m_nSkillConditionNum + 0.2f);
+			Assert.InRange(Time.time - hit, kitty.m_nSkillConditionNum - 0.01f, kitty.m_nSkillConditionNum + 0.2f);
 			Assert.False(timer.activeSelf);
 		}
 		M.CurrentPetID = 0;

@@ -1,21 +1,16 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// A run of the first mission as a player starts it in the hall the program built: the hall's
 /// start button twice (the stage map), then the mission's marker and the detail panel's Go,
-/// through Hall.LoadGameLevel into the Game scene. The engine simulates no physics, so while the
-/// run's frames go the runner's trigger meets each road object whose box it enters, once (a moving
-/// one each time it enters it again), as physics would send it. Disposing ends the run from where
+/// through Hall.LoadGameLevel into the Game scene. Disposing ends the run from where
 /// it is (the death screen's close button, or the pause screen's quit while the HUD is up), then
 /// the report's stage button and the back buttons lead to the hall's first view.
 /// </summary>
 sealed class TheRun : IDisposable
 {
-	readonly HashSet<Collider> m_Met = new HashSet<Collider>();
-
 	public GameObject Master { get { return GameObject.Find("Master"); } }
 	public ActionController Action { get { return Master.GetComponent<ActionController>(); } }
 	public BufferController Buffers { get { return Master.GetComponent<BufferController>(); } }
@@ -83,40 +78,15 @@ sealed class TheRun : IDisposable
 		GameHost.RunFrames(2);
 	}
 
-	/// <summary>Runs frames until done, the runner meeting what it runs into.</summary>
+	/// <summary>Runs frames until done; the engine sends the trigger messages of what the runner runs into.</summary>
 	public bool Until(Func<bool> done, int maxFrames = 3000)
 	{
-		return GameHost.RunUntil(() => { Contacts(); return done(); }, maxFrames);
+		return GameHost.RunUntil(done, maxFrames);
 	}
 
 	public void Frames(int frames)
 	{
-		Until(() => false, frames);
-	}
-
-	// The trigger messages of both sides, for the road's boxes that now hold the runner's middle:
-	// a box on the road once, a dynamic sprite's (a thing that moves: Road.s_DynamicRootNode) each
-	// time the runner comes into it again.
-	void Contacts()
-	{
-		GameObject master = Master, road = GameObject.Find("Road");
-		if (Time.timeScale == 0 || road == null || master.GetComponent<MasterCollision>() == null) return;
-		Vector3 at = master.transform.position + Vector3.up * 0.5f;
-		List<BoxCollider> boxes = new List<BoxCollider>(road.GetComponentsInChildren<BoxCollider>());
-		int firstMoving = boxes.Count;
-		if (Road.s_DynamicRootNode != null) boxes.AddRange(Road.s_DynamicRootNode.GetComponentsInChildren<BoxCollider>());
-		for (int i = 0; i < boxes.Count; i++)
-		{
-			BoxCollider box = boxes[i];
-			Vector3 p = box.transform.InverseTransformPoint(at) - box.center;
-			bool inside = box.enabled && Mathf.Abs(p.x) * 2 < box.size.x && Mathf.Abs(p.y) * 2 < box.size.y && Mathf.Abs(p.z) * 2 < box.size.z;
-			if (!inside && i >= firstMoving) m_Met.Remove(box);
-			if (inside && m_Met.Add(box))
-			{
-				master.SendMessage("OnTriggerEnter", box, SendMessageOptions.DontRequireReceiver);
-				box.SendMessage("OnTriggerEnter", master.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
-			}
-		}
+		GameHost.RunFrames(frames);
 	}
 
 	/// <summary>A thing on the road (a pickup, a trap, a trigger), metres ahead in the runner's lane.</summary>
@@ -125,7 +95,9 @@ sealed class TheRun : IDisposable
 		GameObject thing = new GameObject(tag) { tag = tag };
 		thing.transform.parent = GameObject.Find("Road").transform;
 		thing.transform.position = Master.transform.position + Runner.forward * ahead;
-		thing.AddComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
+		BoxCollider box = thing.AddComponent<BoxCollider>();
+		box.center = new Vector3(0, 0.5f, 0);
+		box.isTrigger = true;
 		return thing;
 	}
 

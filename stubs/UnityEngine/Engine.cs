@@ -75,7 +75,7 @@ namespace UnityEngine
 			if (SceneBuilder != null) SceneBuilder(name);
 		}
 
-		/// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, destroys, level load.</summary>
+		/// <summary>Runs one frame: Start, trigger messages, Update, coroutines, LateUpdate, destroys, level load.</summary>
 		public static void Frame()
 		{
 			float dt = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
@@ -97,6 +97,7 @@ namespace UnityEngine
 					if (r is IEnumerator) StartCoroutine(b, (IEnumerator)r, "Start");
 				}
 			}
+			Physics.SendTriggers();
 			foreach (MonoBehaviour b in s_Behaviours.ToArray())
 				if (b.m_Started && Runs(b)) Call(b, "Update");
 			foreach (Coroutine c in s_Coroutines.ToArray())

@@ -112,11 +112,81 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// No physics simulation (no contacts are sent). A ray hits the nearest box collider of the
-	/// mask's layers whose box it enters within the distance; as in Unity, not one it starts in.
+	/// No physics simulation, but its trigger messages: OnTriggerEnter goes to both objects in the
+	/// frame two enabled box colliders begin to overlap, one a trigger and one on a Rigidbody (its
+	/// object's or a parent's), as Unity's rule is; not while the game is paused (timeScale 0). A ray
+	/// hits the nearest box collider of the mask's layers whose box it enters within the distance;
+	/// as in Unity, not one it starts in.
 	/// </summary>
 	public static class Physics
 	{
+		static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
+
+		// Each body's boxes against every other box: few things move (they carry the Rigidbody).
+		internal static void SendTriggers()
+		{
+			if (Time.deltaTime == 0) return;
+			List<BoxCollider> boxes = new List<BoxCollider>(), moving = new List<BoxCollider>();
+			Dictionary<BoxCollider, Rigidbody> bodies = new Dictionary<BoxCollider, Rigidbody>();
+			foreach (GameObject go in Engine.AllObjects())
+				if (go.activeInHierarchy)
+					foreach (Component c in go.m_Components)
+					{
+						BoxCollider box = c as BoxCollider;
+						if (box == null || !box.enabled || box.m_Destroyed) continue;
+						boxes.Add(box);
+						Rigidbody body = box.GetComponentInParent<Rigidbody>();
+						if (body != null) { bodies[box] = body; moving.Add(box); }
+					}
+			HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+			List<(Collider, Collider)> entered = new List<(Collider, Collider)>();
+			for (int i = 0; i < moving.Count; i++)
+				foreach (BoxCollider other in boxes)
+				{
+					BoxCollider box = moving[i];
+					Rigidbody body;
+					bool otherMoves = bodies.TryGetValue(other, out body);
+					if ((otherMoves && (body == bodies[box] || moving.IndexOf(other) < i)) || !(box.isTrigger || other.isTrigger) || !Overlap(box, other)) continue;
+					touching.Add((box, other));
+					if (!s_Touching.Contains((box, other))) entered.Add((box, other));
+				}
+			s_Touching = touching;
+			foreach ((Collider, Collider) pair in entered)
+			{
+				pair.Item1.gameObject.SendMessage("OnTriggerEnter", pair.Item2, SendMessageOptions.DontRequireReceiver);
+				pair.Item2.gameObject.SendMessage("OnTriggerEnter", pair.Item1, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+
+		// Oriented boxes in their nodes' position, rotation and scale: overlapping unless one of the
+		// fifteen axes of the separating axis test parts them.
+		static bool Overlap(BoxCollider a, BoxCollider b)
+		{
+			Vector3[] axes = new Vector3[15];
+			Vector3[] halves = new Vector3[2];
+			BoxCollider[] both = { a, b };
+			for (int k = 0; k < 2; k++)
+			{
+				Transform t = both[k].transform;
+				Vector3 s = t.lossyScale, size = both[k].size;
+				halves[k] = new Vector3(Mathf.Abs(s.x * size.x) / 2, Mathf.Abs(s.y * size.y) / 2, Mathf.Abs(s.z * size.z) / 2);
+				axes[3 * k] = t.rotation * Vector3.right; axes[3 * k + 1] = t.rotation * Vector3.up; axes[3 * k + 2] = t.rotation * Vector3.forward;
+			}
+			Vector3 d = b.transform.TransformPoint(b.center) - a.transform.TransformPoint(a.center);
+			if (d.magnitude > halves[0].magnitude + halves[1].magnitude) return false;
+			for (int i = 0; i < 3; i++)
+				for (int j = 0; j < 3; j++) axes[6 + 3 * i + j] = Vector3.Cross(axes[i], axes[3 + j]);
+			foreach (Vector3 n in axes)
+			{
+				if (n.sqrMagnitude < 1e-6f) continue;
+				float reach = 0;
+				for (int k = 0; k < 2; k++)
+					reach += halves[k].x * Mathf.Abs(Vector3.Dot(axes[3 * k], n)) + halves[k].y * Mathf.Abs(Vector3.Dot(axes[3 * k + 1], n)) + halves[k].z * Mathf.Abs(Vector3.Dot(axes[3 * k + 2], n));
+				if (Mathf.Abs(Vector3.Dot(d, n)) >= reach) return false;
+			}
+			return true;
+		}
+
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
 		{
 			hitInfo = new RaycastHit();
@@ -221,7 +291,8 @@ namespace UnityEngine
 		}
 	}
 
-	public class Collider : Component { public bool enabled = true; }
+	public class Collider : Component { public bool enabled = true; public bool isTrigger; }
+	public class Rigidbody : Component { }
 	public class BoxCollider : Collider { public Vector3 center; public Vector3 size = Vector3.one; }
 	public class Collision { }
 
