@@ -130,9 +130,16 @@ public class HallJobsTests
 		GameHost.Click(hall, Back);
 	}
 
-	// Shop entry 1: a shield for 500 gold; entry 5, the gift: 5 shields and 5 magnets for 30 diamonds.
+	/// <summary>The screens listening for an SMS pay answer (PayMgr's event), null when none.</summary>
+	static Delegate SmsListeners()
+	{
+		return (Delegate)typeof(PayMgr).GetField("SMSPayMessageEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(PayMgr.Instance());
+	}
+
+	// Shop entry 1: a shield for 500 gold; entry 5, the gift: 5 shields and 5 magnets for 30 diamonds
+	// or 4 yuan by SMS pay.
 	[Fact]
-	public void TheItemShopSellsAnItemForGoldAndTheGiftPackForDiamonds()
+	public void TheItemShopSellsAnItemForGoldAndTheGiftPackForDiamondsOrBySmsPay()
 	{
 		Bag.UpdateItemCount(2, 500);
 		Bag.UpdateItemCount(1, 30);
@@ -147,6 +154,20 @@ public class HallJobsTests
 		Assert.Equal(diamonds - 30, Saved.Count(1));
 		Assert.Equal(shields + 6, Saved.Count(1002));
 		Assert.Equal(magnets + 5, Saved.Count(1003));
+
+		// Short of diamonds the gift's Buy opens SMS pay for its price in yuan: unpaid, then paid.
+		Bag.UpdateItemCount(1, -Saved.Count(1));
+		GameHost.Click(shop, "Camera/Panel/Item5/BuyButton");
+		GameHost.RunFrames(2);
+		Assert.Equal(0, Saved.Count(1));
+		Assert.Equal(shields + 6, Saved.Count(1002));
+		Assert.Null(SmsListeners());
+		BillingSDK.AnswerNextOrderPaid();
+		GameHost.Click(shop, "Camera/Panel/Item5/BuyButton");
+		GameHost.RunFrames(2);
+		Assert.Equal(shields + 11, Saved.Count(1002));
+		Assert.Equal(magnets + 10, Saved.Count(1003));
+		Assert.Null(SmsListeners());
 		GameHost.Click(shop, "Camera/Panel/CloseButton");
 		Closed("BuyItemsUI");
 		GameHost.Click(hall, Back);
@@ -300,6 +321,8 @@ public class HallJobsTests
 		GameObject pay = Screen("PayUI");
 		// Item 4: 50 + 5 diamonds, 5000 + 500 gold and every role.
 		GameHost.Click(pay, "Camera/Panel/Item4/ItemButton");
+		// The billing answers on a following frame.
+		GameHost.RunFrames(2);
 		Assert.Equal(diamonds, Saved.Count(1));
 		Assert.Equal(gold, Saved.Count(2));
 		Assert.Equal(roles, LocalDataBaseHandle.LoadRoleDataFromDB().Count);
@@ -307,6 +330,7 @@ public class HallJobsTests
 		// Item 2: 70 + 10 diamonds.
 		BillingSDK.AnswerNextOrderPaid();
 		GameHost.Click(pay, "Camera/Panel/Item2/ItemButton");
+		GameHost.RunFrames(2);
 		Assert.Equal(diamonds + 80, Saved.Count(1));
 		GameHost.Click(pay, "Camera/Panel/CloseButton");
 		Closed("PayUI");

@@ -218,7 +218,7 @@ public class ShopItem : MonoBehaviour
         }
 
         //移除重复数据
-        if(m_PriceList.Count == 2)
+        if(m_PriceList.Count == 2 && m_PriceList[1].m_PriceType == m_PriceList[0].m_PriceType)
         {
             m_PriceList.RemoveAt(1);
         }
