@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Data;
 using UnityEngine;
 using Xunit;
 
@@ -18,12 +16,6 @@ public class BootTests
 		Assert.True(WeekBattleMgr.Instance().IsInitialized() && QuestManager.Instance().IsInitialized() && MountManager.Instance().IsInitialized());
 		Assert.True(MessageBox.Instance().IsInitialized() && LocalDataBaseHandle.IsDataBaseOK);
 
-		List<string> tables = new List<string>();
-		foreach (DataRow row in new SqliteHelper().QueryDataTable("SELECT name FROM sqlite_master WHERE type = 'table'").Rows)
-			tables.Add(LocalDataBaseHandle.GetDecryptTableName(row["name"].ToString()));
-		foreach (string table in new[] { "gd_package", "gd_pet", "gd_mount", "gd_role", "gd_master", "gd_record", "gd_Achievements", "gd_mainquestdoing", "gd_randquestdoing", "gd_mainquestover" })
-			Assert.Contains(table, tables);
-
 		// The hall loaded to its end: HallUI initialised and shown, the master with its avatar at
 		// the first start point, the loading screens gone once the bar was full.
 		Hall hall = GameObject.Find("Hall").GetComponent<Hall>();
@@ -34,9 +26,17 @@ public class BootTests
 		Assert.Null(GameObject.Find("LoadingUI"));
 		Assert.Equal(1f, GameHost.StartProgress.value);
 		Assert.True(GameHost.StartProgress == null);
+
+		// The save's tables, read back through the game's own loads (a missing table throws).
 		Assert.NotEmpty(LocalDataBaseHandle.LoadPackageFromDB());
 		Assert.NotEmpty(LocalDataBaseHandle.LoadRoleDataFromDB());
 		Assert.NotEmpty(LocalDataBaseHandle.LoadPetDataFromDB());
+		Assert.NotEmpty(LocalDataBaseHandle.LoadMountDataFromDB());
+		Assert.NotEmpty(LocalDataBaseHandle.LoadMasterPropertiesFromDB());
+		Assert.NotEmpty(LocalDataBaseHandle.LoadRecordFromDB());
 		Assert.NotEmpty(LocalDataBaseHandle.LoadMainQuestDoingFromDB());
+		LocalDataBaseHandle.LoadRandQuestDoingFromDB();
+		LocalDataBaseHandle.LoadMainQuestOverFromDB();
+		LocalDataBaseHandle.LoadAchievementsDB();
 	}
 }

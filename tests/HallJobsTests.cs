@@ -69,7 +69,7 @@ public class HallJobsTests
 
 	// Role 2 is the data's only locked role: 60 diamonds, or else 20000 gold.
 	[Fact]
-	public void ALockedCharacterShortOfDiamondsShowsThePayScreenThenUnlocksForDiamonds()
+	public void ALockedCharacterShortOfDiamondsShowsThePayScreenThenUnlocksForDiamonds_ThenATopUpPaidGivesItsGoldAndDiamonds()
 	{
 		int role = 2;
 		Assert.False(M.GetRoleList().HasRole(role));
@@ -108,6 +108,15 @@ public class HallJobsTests
 			GameHost.Click(pets, "Camera/Panel/CloseButton");
 			Closed("PetUI");
 		}
+		// Every role owned, a paid top-up of item 4: 50 + 5 diamonds, 5000 + 500 gold.
+		int diamonds = Saved.Count(1), gold = Saved.Count(2);
+		BillingSDK.AnswerNextOrderPaid();
+		GameHost.Click(hall, "Camera/Panel/Anchor_TopRight/RMB/AddButton");
+		GameHost.Click(Screen("PayUI"), "Camera/Panel/Item4/ItemButton");
+		Assert.True(GameHost.RunUntil(() => Saved.Count(2) == gold + 5500, 10));
+		Assert.Equal(diamonds + 55, Saved.Count(1));
+		GameHost.Click(Screen("PayUI"), "Camera/Panel/CloseButton");
+		Closed("PayUI");
 		Switch(hall, Left);
 		GameHost.Click(hall, Back);
 	}
@@ -292,7 +301,7 @@ public class HallJobsTests
 	}
 
 	[Fact]
-	public void ATopUpAnsweredUnpaidGivesNothingAndOnePaidGivesItsDiamonds()
+	public void ATopUpAnsweredUnpaidGivesNothing()
 	{
 		int diamonds = Saved.Count(1), gold = Saved.Count(2), roles = LocalDataBaseHandle.LoadRoleDataFromDB().Count;
 		GameObject hall = Characters();
@@ -303,11 +312,6 @@ public class HallJobsTests
 		Assert.Equal(diamonds, Saved.Count(1));
 		Assert.Equal(gold, Saved.Count(2));
 		Assert.Equal(roles, LocalDataBaseHandle.LoadRoleDataFromDB().Count);
-
-		// Item 2: 70 + 10 diamonds.
-		BillingSDK.AnswerNextOrderPaid();
-		GameHost.Click(pay, "Camera/Panel/Item2/ItemButton");
-		Assert.Equal(diamonds + 80, Saved.Count(1));
 		GameHost.Click(pay, "Camera/Panel/CloseButton");
 		Closed("PayUI");
 		GameHost.Click(hall, Back);

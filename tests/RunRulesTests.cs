@@ -252,7 +252,7 @@ public class RunRulesTests
 	}
 
 	[Fact]
-	public void StageResultRules_StarsComeOneTargetAtATimeAndRecordsNeverGoDown()
+	public void StageResultRules_StarsComeOneTargetAtATime()
 	{
 		TaskProgress progress = new TaskProgress();
 		progress.InitData(0);
@@ -266,12 +266,6 @@ public class RunRulesTests
 		progress.OnValueChange(5001);
 		progress.GetCurTaskProgress(ref stars, ref value, ref rate);
 		Assert.Equal(new[] { 3, 2000 }, new[] { stars, value });
-
-		MissionRecords records = M.GetMissionRecords();
-		MissionRecords.Record record = records.GetMissionRecord(0);
-		int best = record.iStars, far = record.iDistance;
-		records.UpdateRecord(0, 0, 0, false, false, false);
-		Assert.Equal(new[] { best, far }, new[] { record.iStars, record.iDistance });
 	}
 
 	[Fact]

@@ -224,6 +224,8 @@ public class RunTests
 		Assert.Equal("Hall", Engine.LoadedLevelName);
 		MissionRecords.Record record = LocalDataBaseHandle.LoadRecordFromDB()[0];
 		Assert.True(record.iStars >= 1 && record.iDistance >= 500);
+		// The report saves each task's own flag: the first's 500 m run, not the second's 1000 or the third's 2000.
+		Assert.True(record.bIsFirstTaskDone && !record.bIsSecondTaskDone && !record.bIsThirdTaskDone);
 		Assert.True(SavedCount(2) >= bag + gold);
 		Assert.Equal(runs + 1, int.Parse(Saved("TotalEnterMissionTimes")));
 		Assert.Equal(golds + gold, int.Parse(Saved("TotalGolds")));

@@ -8,8 +8,7 @@ public class SaveDatabaseTests
 	[Fact]
 	public void MasterValueWithLongNameReadsBackFromTheFile()
 	{
-		Directory.CreateDirectory("Database");
-		LocalDataBaseHandle.ValidDataBase();
+		GameHost.Boot();
 		LocalDataBaseHandle.HandleMasterItem("TotalEnterWeekBattleTimes", "17");
 
 		Dictionary<string, string> stored = LocalDataBaseHandle.LoadMasterPropertiesFromDB();

@@ -42,11 +42,6 @@ public class GameServer
 		new Thread(AcceptLoop) { IsBackground = true, Name = "GameServer" }.Start();
 	}
 
-	public void Stop()
-	{
-		m_Listener.Stop();
-	}
-
 	/// <summary>The push token the account last sent (20021), or null.</summary>
 	public string PushTokenOf(uint account)
 	{

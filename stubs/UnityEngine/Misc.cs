@@ -3,6 +3,9 @@
 // Collider, Renderer, Animator, AudioSource, ...): plain values kept so scripts read them back.
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 
 namespace UnityEngine
 {
@@ -142,7 +145,20 @@ namespace UnityEngine
 		}
 	}
 
-	public struct NetworkPlayer { public string ipAddress { get { return "127.0.0.1"; } } }
+	public struct NetworkPlayer
+	{
+		// This machine's first IPv4 address that is not loopback; loopback when it has none.
+		public string ipAddress
+		{
+			get
+			{
+				foreach (NetworkInterface n in NetworkInterface.GetAllNetworkInterfaces())
+					foreach (UnicastIPAddressInformation u in n.GetIPProperties().UnicastAddresses)
+						if (u.Address.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(u.Address)) return u.Address.ToString();
+				return IPAddress.Loopback.ToString();
+			}
+		}
+	}
 	public static class Network { public static NetworkPlayer player { get { return new NetworkPlayer(); } } }
 
 	public static class Handheld
@@ -225,18 +241,10 @@ namespace UnityEngine
 	public class BoxCollider : Collider { public Vector3 center; public Vector3 size = Vector3.one; }
 	public class Collision { }
 
-	public class Renderer : Component
-	{
-		public bool enabled = true;
-		public Material[] materials = new Material[0];
-	}
+	public class Renderer : Component { public Material[] materials = new Material[0]; }
 	public class ParticleSystem : Component { public bool IsAlive(bool withChildren) { return false; } }
 
-	public class Material : Object
-	{
-		readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-		public void SetColor(string propertyName, Color color) { m_Colors[propertyName] = color; }
-	}
+	public class Material : Object { public void SetColor(string propertyName, Color color) { } }
 	public class Shader : Object { }
 	public class Font : Object { }
 	public class AudioClip : Object { }

@@ -48,7 +48,6 @@ namespace UnityEngine
 		Transform m_Transform;
 		string m_Tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
 		// An asset (a prefab loaded from a bundle) is not part of the scene until instantiated.
 		internal GameObject(string name, bool asset)
@@ -178,9 +177,7 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent<Collider>(); } }
 
 		public T GetComponent<T>() where T : Component { return m_GameObject.GetComponent<T>(); }
-		public T GetComponentInChildren<T>() where T : Component { return m_GameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return m_GameObject.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() where T : Component
 		{
 			for (Transform t = transform; t != null; t = t.parent)

@@ -5,8 +5,6 @@ using UnityEngine;
 
 public class UIButton : MonoBehaviour
 {
-	[SerializeField] bool mIsEnabled = true;
-
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
 	void OnClick()
@@ -16,12 +14,12 @@ public class UIButton : MonoBehaviour
 
 	public bool isEnabled
 	{
-		get { return mIsEnabled; }
+		get;
 		set
 		{
-			mIsEnabled = value;
+			field = value;
 			Collider c = GetComponent<Collider>();
 			if (c != null) c.enabled = value;
 		}
-	}
+	} = true;
 }

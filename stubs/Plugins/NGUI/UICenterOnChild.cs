@@ -4,9 +4,7 @@ using UnityEngine;
 
 public class UICenterOnChild : MonoBehaviour
 {
-	public delegate void OnCenterCallback(GameObject centeredObject);
-
-	[NonSerialized] public OnCenterCallback onCenter;
+	[NonSerialized] public Action<GameObject> onCenter;
 
 	/// <summary>No scrolling here: the target counts as centered at once.</summary>
 	public void CenterOn(Transform target)

@@ -11,15 +11,13 @@ public class UIPopupList : MonoBehaviour
 	public List<string> items = new List<string>();
 	[NonSerialized] public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	[SerializeField] string mSelectedItem;
-
 	public string value
 	{
-		get { return mSelectedItem; }
+		get;
 		set
 		{
-			if (mSelectedItem == value) return;
-			mSelectedItem = value;
+			if (field == value) return;
+			field = value;
 			UIPopupList previous = current;
 			current = this;
 			try

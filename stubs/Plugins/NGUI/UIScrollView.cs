@@ -4,7 +4,5 @@ using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
 {
-	public delegate void OnDragNotification();
-
-	[NonSerialized] public OnDragNotification onDragStarted;
+	[NonSerialized] public Action onDragStarted;
 }

@@ -5,13 +5,7 @@ public class UIWidget : UIRect
 {
 	public bool hideIfOffScreen;
 
-	[SerializeField] int mWidth = 100;
-
-	public int width
-	{
-		get { return mWidth; }
-		set { mWidth = value; }
-	}
+	public int width { get; set; }
 
 	/// <summary>Snaps the local position to whole pixels; there is no atlas here to take a native size from.</summary>
 	public virtual void MakePixelPerfect()
