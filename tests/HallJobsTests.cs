@@ -313,7 +313,7 @@ public class HallJobsTests
 	}
 
 	[Fact]
-	public void ATopUpAnsweredUnpaidGivesNothingAndOnePaidGivesItsDiamonds()
+	public void ATopUpAnsweredUnpaidGivesNothingAndOnePaidGivesItsGold()
 	{
 		int diamonds = Saved.Count(1), gold = Saved.Count(2), roles = LocalDataBaseHandle.LoadRoleDataFromDB().Count;
 		GameObject hall = Characters();
@@ -327,11 +327,11 @@ public class HallJobsTests
 		Assert.Equal(gold, Saved.Count(2));
 		Assert.Equal(roles, LocalDataBaseHandle.LoadRoleDataFromDB().Count);
 
-		// Item 2: 70 + 10 diamonds.
+		// Item 5: 5000 + 500 gold.
 		BillingSDK.AnswerNextOrderPaid();
-		GameHost.Click(pay, "Camera/Panel/Item2/ItemButton");
+		GameHost.Click(pay, "Camera/Panel/Item5/ItemButton");
 		GameHost.RunFrames(2);
-		Assert.Equal(diamonds + 80, Saved.Count(1));
+		Assert.Equal(gold + 5500, Saved.Count(2));
 		GameHost.Click(pay, "Camera/Panel/CloseButton");
 		Closed("PayUI");
 		GameHost.Click(hall, Back);
