@@ -6,7 +6,7 @@ public class SortEvent
     public SortEvent.SortFun SrotFunEvent;
 
     /// <summary>
-    /// Returns only -1 or 0, never 1, so a pair where a is greater reads as equal to the sort.
+    /// Orders by achievement type, then by achievement ID, ascending.
     /// </summary>
     public static int IsFinishSort(AchievementsData a, AchievementsData b)
     {
@@ -16,11 +16,15 @@ public class SortEvent
             {
                 return -1;
             }
-            return 0;
+            return 1;
         }
         if (a.AchievementsID < b.AchievementsID)
         {
             return -1;
+        }
+        if (a.AchievementsID > b.AchievementsID)
+        {
+            return 1;
         }
         return 0;
     }
