@@ -57,8 +57,8 @@ public class AchievementsNode : MonoBehaviour
 
         UIEventListener.Get(mGetRewardButton).onClick += OnButtonReceive;
 
-        // The Got icon is turned on before the state is checked, so it shows for every state.
-        mReceiveIcon.gameObject.SetActive(true);
+        // The Got icon starts hidden; the state below decides whether it shows.
+        mReceiveIcon.gameObject.SetActive(false);
         mGetRewardButtonGrey.SetActive(false);
         mGetRewardButton.SetActive(false);
 
