@@ -30,6 +30,7 @@ public class Appear : MonoBehaviour
         //开场主角移动动作类型
         if (string.IsNullOrEmpty(mission.strAppearAnimationName))
         {
+            EndAppear();
             Destroy(this);
             return;
         }
@@ -45,6 +46,11 @@ public class Appear : MonoBehaviour
             m_AppearObj = GameObject.Find(mission.strAppearPropName);
             if (m_AppearObj == null)
             {
+                if (m_action.KartNode != null)
+                {
+                    m_action.KartNode.SetActive(true);
+                }
+                EndAppear();
                 Destroy(this);
                 return;
             }
@@ -105,6 +111,15 @@ public class Appear : MonoBehaviour
                 Destroy(this);
             }
         }
+    }
+
+    private void EndAppear()
+    {
+        m_action.IsAcceptFingerLeft = true;
+        m_action.IsAcceptFingerRight = true;
+        m_action.IsAcceptFingerUp = true;
+        m_action.IsAcceptFingerDown = true;
+        m_action.OnActionEnded(ActionController.ActionType.Appear);
     }
 
     void OnDestroy()
