@@ -97,7 +97,7 @@ class ClientSocket : IDisposable
         Packet cPacket;
         // m_isSending allows one send in flight; it is cleared only in SendCompleted once the
         // whole buffer has gone out.
-        if (false == m_isSending && m_cSendQueue.TryDequeue(out cPacket))
+        if (false == m_isSending && m_cSocket.Connected && m_cSendQueue.TryDequeue(out cPacket))
         {
             m_isSending = true;
 
@@ -249,6 +249,8 @@ class ClientSocket : IDisposable
         {
             m_nSubPacketSize = 0;
             Array.Clear(m_szSubPacket, 0, m_szSubPacket.Length);
+            if (m_cSocket.Connected && false == m_cSocket.ReceiveAsync(m_cRecvArgs))
+                RecvCompleted(sender, m_cRecvArgs);
             return;
         }
 
