@@ -292,9 +292,12 @@ public class CommunMgr : MonoBehaviour
     private void NotifySendMessageResult(uint procotolID, SocketError socketError)
     {
         // A second result for the same ID before the next frame is dropped.
-        if (!SendResultDict.ContainsKey(procotolID))
+        lock (SendResultDict)
         {
-            SendResultDict.Add(procotolID, socketError);
+            if (!SendResultDict.ContainsKey(procotolID))
+            {
+                SendResultDict.Add(procotolID, socketError);
+            }
         }
     }
 
@@ -365,7 +368,9 @@ public class CommunMgr : MonoBehaviour
                 {  //如果存在超时，列队中事件一起处理
                     // On any timeout, every pending entry is reported as timed out and the whole
                     // dictionary is cleared, even entries still within their limit.
-                    foreach (KeyValuePair<uint, CallBackEventArgs> callBackEventPair in callBackEventDict)
+                    List<KeyValuePair<uint, CallBackEventArgs>> timedOutList = new List<KeyValuePair<uint, CallBackEventArgs>>(callBackEventDict);
+                    callBackEventDict.Clear();
+                    foreach (KeyValuePair<uint, CallBackEventArgs> callBackEventPair in timedOutList)
                     {
                         if (callBackEventPair.Value.SendOK)
                         {  //如果已经发送成功
@@ -397,7 +402,6 @@ public class CommunMgr : MonoBehaviour
                             }
                         }
                     }
-                    callBackEventDict.Clear();
                 }
             }
 
@@ -465,17 +469,20 @@ public class CommunMgr : MonoBehaviour
     {
         if (SendResultDict.Count > 0)
         {
-            List<uint> keyList = new List<uint>();
-
-            foreach (KeyValuePair<uint, SocketError> kvPair in SendResultDict)
+            lock (SendResultDict)
             {
-                HandleSendCallBack(kvPair.Key, kvPair.Value);
-                keyList.Add(kvPair.Key);
-            }
+                List<uint> keyList = new List<uint>();
 
-            foreach (var key in keyList)
-            {
-                SendResultDict.Remove(key);
+                foreach (KeyValuePair<uint, SocketError> kvPair in SendResultDict)
+                {
+                    HandleSendCallBack(kvPair.Key, kvPair.Value);
+                    keyList.Add(kvPair.Key);
+                }
+
+                foreach (var key in keyList)
+                {
+                    SendResultDict.Remove(key);
+                }
             }
         }
 
