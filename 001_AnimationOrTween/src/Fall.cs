@@ -23,7 +23,7 @@ public class Fall : MonoBehaviour
     private Transform m_RayRightTrans = null;         // 射线检测右边点
 
     private Ray m_ray = new Ray();
-    private int m_iLayerMask = 1 << LayerMask.NameToLayer("Terrain");
+    private int m_iLayerMask = 0;
 
     public bool IsPausing
     {
@@ -136,6 +136,7 @@ public class Fall : MonoBehaviour
     {
         // All three ray nodes are required, because Update reads them without a null check. If one
         // is missing, the component removes itself.
+        m_iLayerMask = 1 << LayerMask.NameToLayer("Terrain");
         m_RayMiddleTrans = this.transform.FindChild("Ray");
         if (m_RayMiddleTrans == null)
         {
