@@ -419,6 +419,13 @@ public class Game : MonoBehaviour
                 {
                     if (mIsLoadRelayBodyOk)
                     {
+                        if (null == mSkillRelayBody)
+                        {
+                            mIsLoadRelayBody = false;
+                            mIsLoadRelayBodyOk = false;
+                            ShowGameOverUI();
+                            break;
+                        }
                         Transform skillRelayAvatar = m_MasterNode.transform.FindChild("Avatar");
                         Destroy(skillRelayAvatar.gameObject);
 
@@ -443,6 +450,7 @@ public class Game : MonoBehaviour
 
                         Master.Instance().GetRoleSkill().ISSuccessUsingSkill = true;
 
+                        mSkillRelayBody = null;
                         mIsLoadRelayBody = false;
                         mIsLoadRelayBodyOk = false;
                         break;
