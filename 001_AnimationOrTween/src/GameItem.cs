@@ -72,9 +72,6 @@ public class GameItem : MonoBehaviour {
 				bCanClick = false;
 				//减少道具
 				mMaster.GetPackage().UpdateItemCount(mTemplateData.m_EType, -1);
-				// The same usage event is reported again at the end of this branch, so one tap
-				// reports it twice.
-				StatisticManager.Instance().ReportEvent_items(mTemplateData.m_EType, -1, EStatGetWay.UseInGame);
 				//使用道具
 				if (mTemplateData.m_EType == EItemType.IT_BUF_MAGNET)
 				{
