@@ -497,9 +497,9 @@ public class GameUI : MonoBehaviour
                     }
                 }
 
-                // Starts one slot below life, so slot life-1 pops too. The tweens fire on the
+                // Starts at slot life, so slots from life to 4 pop. The tweens fire on the
                 // Heart child, which was just set active.
-                int beganPos = life > 0 ? life - 1 : life;
+                int beganPos = life;
                 for (int i = beganPos; i < 5; i++)
                 {
                     // 播放爆炸
