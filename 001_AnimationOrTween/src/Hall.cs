@@ -785,6 +785,7 @@ public class Hall : MonoBehaviour
         if (mLoadSwitchRoleErr == true)
         {
             Debug.LogError(string.Format("-----DelayShowMatser LoadSwitchRole fail!"));
+            mHeroState = HeroState.HEROWAIT;
             yield break;
         }
 
@@ -802,6 +803,7 @@ public class Hall : MonoBehaviour
         if (!mRoleAvatarList.ContainsKey(mNextRoleID) || mRoleAvatarList[mNextRoleID] == null)
         {
             Debug.LogError( string.Format("-----Find [{0}] Avatar fail", mNextRoleID ));
+            mHeroState = HeroState.HEROWAIT;
             yield break;
         }
 
