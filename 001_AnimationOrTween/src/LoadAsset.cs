@@ -46,7 +46,7 @@ public class LoadAsset : MonoBehaviour
     {
         if (GUI.Button(new Rect(20, 40, 120, 80), "load all single"))
         {
-            StartCoroutine(TestExam());
+            StartCoroutine(TestLoadAll());
         }
 
         if (GUI.Button(new Rect(20, 140, 120, 80), "load 1 Middle"))
