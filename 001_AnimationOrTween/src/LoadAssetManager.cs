@@ -144,7 +144,7 @@ public class LoadAssetManager : MonoBehaviour {
 	AssetBundle getAssetBundle(BundleMetaData data)
 	{
 		AssetBundleRef bundleRef = null;
-		if(m_BundleMetaDic.TryGetValue(data, out bundleRef)) {			
+		if(m_BundleMetaDic.TryGetValue(data, out bundleRef) && bundleRef.isDownloadOver) {			
 			bundleRef.refNum ++;
 			return bundleRef.assetBundle;
 		}
@@ -200,7 +200,7 @@ public class LoadAssetManager : MonoBehaviour {
 	IEnumerator downloadAssetBundle(BundleMetaData key)
 	{
 		if(m_BundleMetaDic.ContainsKey(key)){
-			while(!m_BundleMetaDic[key].isDownloadOver){
+			while(m_BundleMetaDic.ContainsKey(key) && !m_BundleMetaDic[key].isDownloadOver){
 				yield return null;
 			}
 		    yield break;
@@ -213,6 +213,7 @@ public class LoadAssetManager : MonoBehaviour {
 		using(WWW www = new WWW(url)){
 		yield return www;
 		if (www.error != null) {
+			m_BundleMetaDic.Remove(key);
 			throw new System.Exception ("WWW download:" + www.error);
 		}
 		bundleRef.assetBundle = www.assetBundle;		
@@ -530,12 +531,18 @@ public class LoadAssetManager : MonoBehaviour {
 		if(allObjects){
 			foreach(AnimatorMetaData animatorData in meta.m_DependAnimatorList)
 			{
-				UnloadAsset(animatorData,true);
+				foreach(AnimationClipMetaData clipdata in animatorData.m_DependClipList)
+				{
+					Unload(clipdata,true);
+				}
 			}
 
 			foreach(MeshFBXMetaData fbxData in meta.m_DependMeshList)
 			{
-				UnloadAsset(fbxData,true);
+				foreach(MaterialBundleMetaData matdata in fbxData.m_DependMaterialList)
+				{
+					UnloadAsset(matdata,true);
+				}
 			}
 
 			foreach(UIAtlasMetaData atlasData in meta.m_DependUIAtlasList)
