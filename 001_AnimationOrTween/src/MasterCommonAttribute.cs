@@ -134,9 +134,9 @@ public class MasterCommonAttribute
                     }
 
                     nNewLevel = RoleLevelDataCfg[i].iNextLevel;
-                    // Hitting the cap exactly moves to the next level while keeping the experience
-                    // equal to the cap.
-                    nNewExp = RoleLevelDataCfg[i].iMaxExp;// 升级为下一级 经验总额为上级的下限
+                    // Hitting the cap exactly moves to the next level with the experience starting
+                    // again from zero.
+                    nNewExp = 0;// 升级为下一级 经验清零
                     break;
                 }
                 else
