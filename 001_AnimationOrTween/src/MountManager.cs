@@ -116,10 +116,10 @@ public class MountConfig : System.IComparable
         try
         {
             MountConfig question = obj as MountConfig;
-            // Never returns a negative value, and it returns 1 for equal ids, so sorting with it
-            // gives no reliable order. A null or wrong-type obj throws a NullReferenceException,
+            // Orders by iMountID ascending, returning 0 for equal ids.
+            // A null or wrong-type obj throws a NullReferenceException,
             // which is then rethrown as a plain Exception with the same message.
-            return iMountID > question.iMountID ? 0 : 1;
+            return iMountID.CompareTo(question.iMountID);
         }
         catch (System.Exception ex)
         {
