@@ -262,11 +262,13 @@ public class AudioMgr : MonoBehaviour
 						iGoldIndex = 0;
 					} else {
 						// The index stops at 6, so the seventh and later rapid pickups keep
-						// repeating the last clip. The modulo below assumes the list is non-empty.
+						// repeating the last clip. The modulo below is skipped when the list is empty.
 						if (iGoldIndex != 6) {
 							iGoldIndex ++;
 						}
-						iGoldIndex = iGoldIndex % mMusicData.mPickupGoldList.Count;
+						if (mMusicData.mPickupGoldList.Count > 0) {
+							iGoldIndex = iGoldIndex % mMusicData.mPickupGoldList.Count;
+						}
 					}
 
 					fGoldTimeBegin = Time.time;
@@ -288,7 +290,9 @@ public class AudioMgr : MonoBehaviour
 						if (iStarIndex != 6) {
 							iStarIndex ++;
 						}
-						iStarIndex = iStarIndex % mMusicData.mPickupStarList.Count;
+						if (mMusicData.mPickupStarList.Count > 0) {
+							iStarIndex = iStarIndex % mMusicData.mPickupStarList.Count;
+						}
 					}
 					
 					fStarTimeBegin = Time.time;
