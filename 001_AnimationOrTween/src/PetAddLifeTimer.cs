@@ -90,7 +90,7 @@ public class PetAddLifeTimer : MonoBehaviour {
                     }                   
                 } 
             }
-            else
+            else if (m_time < 0)
             {
                 m_time = 0;
                 m_second = 0;
@@ -106,7 +106,7 @@ public class PetAddLifeTimer : MonoBehaviour {
     public void Reset()
     {
         // Without the role skill, Reset does nothing. The timer stays at zero and
-        // HandleOnPetAddLife keeps firing each running frame.
+        // HandleOnPetAddLife is not called.
         if (m_TimeLabel != null && m_Master != null && m_Master.GetRoleSkill().PetCanAddLifeCauseSkill() )
         {
             m_TimeLabel.gameObject.SetActive(true);
