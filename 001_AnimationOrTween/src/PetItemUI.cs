@@ -607,9 +607,8 @@ private PetUIState m_petUIState
 		m_petInstanceData.iFood.Value += leveldata.m_nFoodNum;
 		LocalDataBaseHandle.HandlePetDataItem(m_petInstanceData, SQLHandle.Update);
 		SetPetUIState(m_petData, m_petInstanceData);
-		// Level up fires only on an exact match with m_nItemMax. A food total that steps past the
-		// maximum never triggers it.
-		if (m_petInstanceData.iLevel.Value < m_petData.m_LevelList.Count && m_petInstanceData.iFood.Value  == m_petData.m_LevelList[m_petInstanceData.iLevel.Value].m_nItemMax )
+		// Level up fires once the food total reaches or steps past m_nItemMax.
+		if (m_petInstanceData.iLevel.Value < m_petData.m_LevelList.Count && m_petInstanceData.iFood.Value  >= m_petData.m_LevelList[m_petInstanceData.iLevel.Value].m_nItemMax )
 		{					
 			yield return StartCoroutine(PetLevelUP());
 		}
