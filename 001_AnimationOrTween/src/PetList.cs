@@ -158,10 +158,11 @@ public class PetList
 	{
 		foreach(KeyValuePair<int, PetInstanceData> data in mCurrentPetDic)
 		{
-			// This deletes only the database rows; the dictionary and the load flag are left as
-			// they are.
+			// This deletes the database rows; the dictionary is emptied afterwards and the load
+			// flag is left as it is.
 			LocalDataBaseHandle.HandlePetDataItem(data.Value, SQLHandle.Delete);
 		}
+		mCurrentPetDic.Clear();
 	}
 	
 	/* Get Current Pet Add Data */
