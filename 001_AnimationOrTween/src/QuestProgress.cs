@@ -398,11 +398,11 @@ public class QuestProgress
     private bool AddReward(int nQuestID, bool bMain)
     {
         GameObject hallObj = GameObject.Find("HallUI");
-        // With no lobby object the method reports success without granting anything, and
-        // ReceiveReward then deletes the quest.
+        // With no lobby object nothing is granted and the method reports failure, so
+        // ReceiveReward keeps the quest.
         if (hallObj == null)
         {
-            return true;
+            return false;
         }
         HallUI hallUI = hallObj.GetComponent<HallUI>();
         if (hallUI == null)
