@@ -39,7 +39,7 @@ public class Right : MonoBehaviour
                 Animator horseAnimator = m_action.GetHorseAnimator();
                 if (horseAnimator != null)
                 {
-                    horseAnimator.SetTrigger("Left");
+                    horseAnimator.SetTrigger("Right");
                 }
             }
         }
