@@ -26,6 +26,7 @@ public class Run : MonoBehaviour
     }
     
     private bool m_bIsPaused;
+    private bool m_bRoadEnded;
 
     private ActionController m_action;
     private double m_dDistance;
@@ -36,7 +37,7 @@ public class Run : MonoBehaviour
     private float m_fTempTimeSpace;
     private Vector3 m_LastPosition = Vector3.zero;
     private Ray m_ray = new Ray();
-    private int m_iLayerMask = 1 << LayerMask.NameToLayer("RoadController");
+    private int m_iLayerMask = 0;
 
     /// <summary>
     /// Pause run.
@@ -73,6 +74,7 @@ public class Run : MonoBehaviour
     /// </summary>
     void Awake()
     {
+        m_iLayerMask = 1 << LayerMask.NameToLayer("RoadController");
         m_action = gameObject.GetComponentInChildren<ActionController>();
         // The original speed is kept as the base for the per-road speedup.
         m_fOriginalRunSpeed = Master.Instance().GetUniqueAttribute().fRunSpeed;
@@ -341,8 +343,12 @@ public class Run : MonoBehaviour
         }
         else if (other.gameObject.tag.Equals("RoadEnd"))
         {
-            // RoadEnd is not destroyed, so a second hit would start another braking coroutine.
-            StartCoroutine(RoadEnd());
+            // RoadEnd is not destroyed, so only the first hit starts the braking coroutine.
+            if (!m_bRoadEnded)
+            {
+                m_bRoadEnded = true;
+                StartCoroutine(RoadEnd());
+            }
         }
     }
 
@@ -360,9 +366,8 @@ public class Run : MonoBehaviour
 
         ForceSpeed = Master.Instance().CurSpeed;
         Master.Instance().CurSpeed = 0f;
-        // Solves d = v*t + a*t*t/2 for a. With speed 8, distance 10 and time 1: a = (10 - 8) * 2 =
-        // 4, which is positive and never stops the loop; a is negative only when speed exceeds 10.
-        float acceleratedSpeed = (fStopDistance - ForceSpeed * fStopTime) * 2f / (fStopTime * fStopTime);
+        // Uniform deceleration that brings the current speed to 0 after fStopTime.
+        float acceleratedSpeed = -ForceSpeed / fStopTime;
         float interval = 0.05f;
         while (ForceSpeed > 0f)
         {
