@@ -99,6 +99,8 @@ public class SplashScreen : MonoBehaviour
             
             if (alpha < 0.0f)
             {
+                alpha = 0.0f;
+
                 if (FadeFinishEvent != null)
                 {
                     FadeFinishEvent(this, new EventArgs());
