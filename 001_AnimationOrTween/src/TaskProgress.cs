@@ -141,7 +141,7 @@ public class TaskProgress
         m_currentRate = 0;
         m_lastTaskTarget = 0;
         mCurTaskStar = 0;
-        m_currentTaskTarget = 0;
+        m_currentTaskTarget = m_taskArr[0] != null ? m_taskArr[0].iTaskValue : 0;
     }
 
     /// <summary>
