@@ -222,7 +222,7 @@ public class WeeklyBattleUI : MonoBehaviour
         Debug.Log(string.Format("----Name[{0}]", strUserName));
 		// Opens the name popup when the name is empty, has a space or newline, or still equals the
 		// default "name_null".
-		if (strUserName.Equals(string.Empty) ||
+		if (string.IsNullOrEmpty(strUserName) ||
 			strUserName.Equals(null) || 
 			strUserName.Contains(" ") ||
 			strUserName.Contains("\n") ||
