@@ -205,7 +205,7 @@ public class HardXML : MonoBehaviour {
         // http://unity3d.com/support/documentation/Manual/StreamingAssets.html
         m_strFullPathName = Path.Combine(Application.streamingAssetsPath, m_strXmlFileName);
 
-        bool bIsFileExist = File.Exists(m_strFullPathName);
+        bool bIsFileExist = m_strFullPathName.Contains("://") || File.Exists(m_strFullPathName);
 
         // 存在则读入目录
         if (bIsFileExist)
