@@ -273,6 +273,8 @@ public class HallJobsTests
 		GameObject hall = Characters(), screen = Quests(hall);
 		GameHost.Click(screen, "AchievementUI/Camera/Panel/AchievementButton");
 		Transform row = screen.transform.Find("AchievementUI/Camera/AchievementScrollView/Grid").Cast<Transform>().First(r => r.Find("AchievemenText").GetComponent<UILabel>().text == ach.AchievementsDesc);
+		// Reached, not yet claimed: no claimed mark on its row.
+		Assert.False(row.Find("Got").gameObject.activeSelf);
 		GameHost.Click(row.gameObject, "GetAwardButton");
 
 		Assert.Equal(AchievementsData.RewardState.REWARD_TYPE_RECEIVE, Saved.Achievement(type).IsFinish);
