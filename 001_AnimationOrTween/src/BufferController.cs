@@ -337,11 +337,11 @@ public class BufferController : MonoBehaviour
         // Pressing A grants a plane buffer and sets it up with fixed values.
         if (Input.GetKeyDown(KeyCode.A))
         {
-            AirPlaneBuffer abc = AddBuffer(BufferType.BUF_AIRPLANE) as AirPlaneBuffer;
+            AirPlaneBuffer airPlaneBuffer = AddBuffer(BufferType.BUF_AIRPLANE) as AirPlaneBuffer;
 
-            if (null != abc)
+            if (null != airPlaneBuffer)
             {
-                abc.InitBuffer(new AirPlaneBuffer.AirPlaneInitData(10, 3, 3, "Bird"));
+                airPlaneBuffer.InitBuffer(new AirPlaneBuffer.AirPlaneInitData(10, 3, 3, "Bird"));
             }
         }
     }

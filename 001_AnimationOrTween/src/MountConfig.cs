@@ -115,11 +115,11 @@ public class MountConfig : System.IComparable
     {
         try
         {
-            MountConfig question = obj as MountConfig;
+            MountConfig other = obj as MountConfig;
             // Orders by iMountID ascending, returning 0 for equal ids.
             // A null or wrong-type obj throws a NullReferenceException,
             // which is then rethrown as a plain Exception with the same message.
-            return iMountID.CompareTo(question.iMountID);
+            return iMountID.CompareTo(other.iMountID);
         }
         catch (System.Exception ex)
         {

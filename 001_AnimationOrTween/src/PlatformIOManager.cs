@@ -197,10 +197,10 @@ public class PlatformIOManager : MonoBehaviour
                 m_isShowMsgBox = false;
                 return;
             }
-            GameObject qq = GameObject.Find("Game");
-            if (qq != null)
+            GameObject gameObj = GameObject.Find("Game");
+            if (gameObj != null)
             {
-                Game play = qq.GetComponent<Game>();
+                Game play = gameObj.GetComponent<Game>();
                 if (play!=null)
                     play.OnEscClick();
             }

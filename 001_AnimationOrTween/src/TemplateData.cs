@@ -245,14 +245,14 @@ public class BoxAward
 		}
 		
 		RewardData curPer = new RewardData();
-		int hundred = 0;
+		int totalWeight = 0;
 		for(int q = 0; q < ran.Count; q++)//随机整数
 		{
 			// Weights are scaled by 100, so a pool of entries at 30 and 20 gives a roll from 0 to
 			// 4999.
-			hundred += ran[q].iPercent*100;
+			totalWeight += ran[q].iPercent*100;
 		}
-		int intRan = Random.Range(0,hundred);
+		int intRan = Random.Range(0,totalWeight);
 		int a = 0;
 		int b = 0;
 		for(int y = 0; y < ran.Count; y++)//判断
@@ -296,13 +296,13 @@ public class BoxAward
 				}
 			}
 		}
-		int hundred = 0;
+		int totalWeight = 0;
 		for(int i = 0; i < ran.Count; i++)
 		{
-			hundred += ran[i].iPercent*100;
+			totalWeight += ran[i].iPercent*100;
 		}
 		RewardData per = new RewardData();
-		int intRan = Random.Range(0,hundred);
+		int intRan = Random.Range(0,totalWeight);
 		int a = 0;
 		int b = 0;
 		for(int q = 0; q < ran.Count; q++)

@@ -274,9 +274,9 @@ public class Thief : MonoBehaviour {
                 // 速度
                 if (m_controller!=null)
                 {
-                    Vector3 ofs1et = transform.position - m_controller.transform.position;
+                    Vector3 runnerOffset = transform.position - m_controller.transform.position;
                     // 小于10表示玩家接近了
-                    if (ofs1et.magnitude <= m_catchDistance)
+                    if (runnerOffset.magnitude <= m_catchDistance)
                     {
                         Debug.Log("玩家接近哥布林，哥布林加速");
                         m_status = ThiefStatus.THIEF_STATUS_ROB_RUN;
