@@ -353,22 +353,22 @@ public class CharUpgradeUI : MonoBehaviour {
 
         //技能--理论上考虑一个角色可以有2个技能
         SkillType skillType = Master.Instance().GetRoleSkill().CurSkillType();
-        int nSkillCfgID = Master.Instance().GetRoleSkill().GetSkillAddValue(skillType);
+        int nSkillValue = Master.Instance().GetRoleSkill().GetSkillAddValue(skillType);
         switch (skillType)
         {
             case SkillType.SKILL_NONE:
                 break;
           
             case SkillType.SKILL_ADDTIME:
-                mULSkillDesc.text = string.Format(StringManager.Instance().GetStringData(17), nSkillCfgID);
+                mULSkillDesc.text = string.Format(StringManager.Instance().GetStringData(17), nSkillValue);
                 break;
 
             case SkillType.SKILL_RELAY:
-                mULSkillDesc.text = string.Format(StringManager.Instance().GetStringData(18), nSkillCfgID);
+                mULSkillDesc.text = string.Format(StringManager.Instance().GetStringData(18), nSkillValue);
                 break;
 
             case SkillType.SKILL_SPURT:
-                mULSkillDesc.text = string.Format(StringManager.Instance().GetStringData(19), nSkillCfgID);
+                mULSkillDesc.text = string.Format(StringManager.Instance().GetStringData(19), nSkillValue);
                 break;
         }
         
@@ -429,22 +429,22 @@ public class CharUpgradeUI : MonoBehaviour {
 
         //技能--理论上考虑一个角色可以有2个技能
         SkillType skillType = Master.Instance().GetRoleSkill().CurSkillType();
-        int nSkillCfgID = Master.Instance().GetRoleSkill().GetSkillNextAddValue(skillType);
+        int nSkillValue = Master.Instance().GetRoleSkill().GetSkillNextAddValue(skillType);
         switch (skillType)
         {
             case SkillType.SKILL_NONE:
                 break;
             
             case SkillType.SKILL_ADDTIME:
-                mULNextSkillDesc.text = string.Format(StringManager.Instance().GetStringData(17), nSkillCfgID);
+                mULNextSkillDesc.text = string.Format(StringManager.Instance().GetStringData(17), nSkillValue);
                 break;
 
             case SkillType.SKILL_RELAY:
-                mULNextSkillDesc.text = string.Format(StringManager.Instance().GetStringData(18), nSkillCfgID);
+                mULNextSkillDesc.text = string.Format(StringManager.Instance().GetStringData(18), nSkillValue);
                 break;
 
             case SkillType.SKILL_SPURT:
-                mULNextSkillDesc.text = string.Format(StringManager.Instance().GetStringData(19), nSkillCfgID);
+                mULNextSkillDesc.text = string.Format(StringManager.Instance().GetStringData(19), nSkillValue);
                 break;
         }
     }

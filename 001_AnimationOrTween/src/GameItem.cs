@@ -200,10 +200,10 @@ public class GameItem : MonoBehaviour {
 		{
 			return;
 		}
-		GameObject mMaster = GameObject.FindGameObjectWithTag(Master.Instance().MasterTag);
-		if (mMaster != null)
+		GameObject mMasterObj = GameObject.FindGameObjectWithTag(Master.Instance().MasterTag);
+		if (mMasterObj != null)
 		{
-			mBufCon = mMaster.GetComponent<BufferController>();
+			mBufCon = mMasterObj.GetComponent<BufferController>();
 		}
 
 		if (mBufCon != null)

@@ -249,8 +249,8 @@ public class GameLevelOverUI : MonoBehaviour
         // task to show and how many stars are lit.
         int iPassTaskCount = 0;
         int iPassTaskValue = 0;
-        float fPassTime = 0f;
-        Master.Instance().GetTaskProgress().GetCurTaskProgress(ref iPassTaskCount, ref iPassTaskValue, ref fPassTime);
+        float fPassPercent = 0f;
+        Master.Instance().GetTaskProgress().GetCurTaskProgress(ref iPassTaskCount, ref iPassTaskValue, ref fPassPercent);
         TaskConfig config = null;
         // 103 is the width of one star segment. One passed task gives 206 and two give 309. With
         // all three passed the sprite is hidden, so its width no longer matters.

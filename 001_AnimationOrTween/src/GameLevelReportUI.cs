@@ -175,11 +175,11 @@ public class GameLevelReportUI : MonoBehaviour {
             return;
         }
 
-        int iNextIndex = 0;
+        int iCurValue = 0;
 
         float fProgress = 0f;
 
-        Master.Instance().GetTaskProgress().GetCurTaskProgress(ref iStars,ref iNextIndex,ref fProgress);
+        Master.Instance().GetTaskProgress().GetCurTaskProgress(ref iStars,ref iCurValue,ref fProgress);
 
         StatisticManager.Instance().ReportGameEvent_GameReport(EStatGetWay.StageReport,
                                                                Master.Instance().CurRoleID,
@@ -195,9 +195,9 @@ public class GameLevelReportUI : MonoBehaviour {
         Master.Instance().GetMissionRecords().UpdateRecord(Master.Instance().CurMissionID, 
                                                             iStars, 
                                                             (int)Master.Instance().CurDistance, 
-                                                            TaskManager.Instance().IsCompleteTask(missionConfig.iFirstTaskID,iNextIndex),                                                            
-                                                            TaskManager.Instance().IsCompleteTask(missionConfig.iSecondTaskID,iNextIndex),
-                                                            TaskManager.Instance().IsCompleteTask(missionConfig.iThirdTaskID,iNextIndex));
+                                                            TaskManager.Instance().IsCompleteTask(missionConfig.iFirstTaskID,iCurValue),                                                            
+                                                            TaskManager.Instance().IsCompleteTask(missionConfig.iSecondTaskID,iCurValue),
+                                                            TaskManager.Instance().IsCompleteTask(missionConfig.iThirdTaskID,iCurValue));
     }
 
 	private void OnBtnUpgrade(GameObject obj) {

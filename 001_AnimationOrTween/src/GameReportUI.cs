@@ -590,10 +590,10 @@ public class GameReportUI : MonoBehaviour
     /// </summary>
     void WeekBattleRewardShow()
     {
-        int iStartTime = 0;
-        float fRestTime = 0.0f;
+        int iCurValue = 0;
+        float fPercent = 0.0f;
         // The star count is stored in the field and reused by the statistics report in Start.
-        Master.Instance().GetTaskProgress().GetCurTaskProgress(ref iStars, ref iStartTime, ref fRestTime);
+        Master.Instance().GetTaskProgress().GetCurTaskProgress(ref iStars, ref iCurValue, ref fPercent);
 
         WeekBattleMgr.Instance().WeekBattleReport(iStars);
 

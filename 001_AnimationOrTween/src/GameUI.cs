@@ -475,8 +475,8 @@ public class GameUI : MonoBehaviour
             else if (life < 5)
             {
                 // 六个生命变成5个
-                int level = nOldLife - 5;
-                for (int i = 0; i < level; i++)
+                int nOldPetLife = nOldLife - 5;
+                for (int i = 0; i < nOldPetLife; i++)
                 {
                     ShowRoleLife(mHeartList[i], true, true);
 

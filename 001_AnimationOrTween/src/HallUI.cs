@@ -33,8 +33,8 @@ public class HallUI : MonoBehaviour
     GameObject mHeart4;              // 血图4
     GameObject mHeart5;              // 血图5
     GameObject mRoleDescObj;
-    UISprite mULRoleDesc;            // 角色描述
-    UISprite mULRoleName;            // 角色名称
+    UISprite mUSRoleDesc;            // 角色描述
+    UISprite mUSRoleName;            // 角色名称
     GameObject mBtnUpgrade;          // 升级角色
     UIButton mUBUpgrade;             
     UISprite mUSUpgrade;
@@ -148,8 +148,8 @@ public class HallUI : MonoBehaviour
             Utility.InitGameObject("Camera/Panel/Anchor_TopLeft/Info/Heart/Heart5", transform, ref mHeart5);
             Utility.InitGameObject("Camera/Panel/Anchor_Top/Logo", transform, ref mLogo);
             Utility.InitGameObject("Camera/Panel/Anchor_TopRight/CharDetail", transform, ref mRoleDescObj);
-            Utility.InitComponent<UISprite>("Camera/Panel/Anchor_TopRight/CharDetail/Text", transform, ref mULRoleDesc);
-            Utility.InitComponent<UISprite>("Camera/Panel/Anchor_TopRight/CharDetail/name", transform, ref mULRoleName);
+            Utility.InitComponent<UISprite>("Camera/Panel/Anchor_TopRight/CharDetail/Text", transform, ref mUSRoleDesc);
+            Utility.InitComponent<UISprite>("Camera/Panel/Anchor_TopRight/CharDetail/name", transform, ref mUSRoleName);
             Utility.InitGameObject("Camera/Panel/Anchor_Center/DotAnchor", transform, ref mDotAnchorObj);
             Utility.InitComponent<UISprite>("Camera/Panel/Anchor_Center/DotAnchor/Dot", transform, ref mDotSprite);
             Utility.InitGameObject("Camera/Panel/Anchor_Center/BtnUpgradeChar", transform, ref mBtnUpgrade);
@@ -201,13 +201,13 @@ public class HallUI : MonoBehaviour
                 || null == mGoldObj || null == mULGold || null == mBtnGold
                 || null == mInfoObj || null == mULLevel
                 || null == mHeart1 || null == mHeart2 || null == mHeart3 || null == mHeart4 || null == mHeart5
-                || null == mLogo || null == mBtnPet2 || null == mRoleDescObj || null == mULRoleDesc || null == mBtnUpgrade || null == mUpgradeNmObj || null == mULUpgradeNum
+                || null == mLogo || null == mBtnPet2 || null == mRoleDescObj || null == mUSRoleDesc || null == mBtnUpgrade || null == mUpgradeNmObj || null == mULUpgradeNum
                 || null == mDotAnchorObj || null == mDotSprite || null == mUBUpgrade || null == mUSUpgrade || null == mBtnBuyChar
                 || null == mObjPrice1 || null == mBtnFullLv
                 || null == mRoleUnLock || null == mBtnUnlock || null == mBtnHide
                 || null == mObjPrice1 || null == mUSPrice1 || null == mULPrice1Hvimg || null == mULPrice1Noimg
                 || null == mObjPrice2 || null == mUSPrice2 || null == mULPrice2Hvimg || null == mULPrice2Noimg
-                || null == mBtnWeekBattle || null == mULRoleName || mBtnQuestButton == null || mulQuestNumber == null || mBtnQuestButtonImage == null
+                || null == mBtnWeekBattle || null == mUSRoleName || mBtnQuestButton == null || mulQuestNumber == null || mBtnQuestButtonImage == null
                 || null == mBtnVehicle
                 || null == mTPLogo || null == mTHLogo || null == mTHLogo
                 || null == mTPInfo || null == mTPPetBtn || null == mTPWeekBtn || null == mTPVehicleBtn || null == mTPRmbBtn
@@ -1021,10 +1021,10 @@ public class HallUI : MonoBehaviour
         MasterUniqueAttribute tempGet = Master.Instance().GetUniqueAttribute();
         if (tempGet != null)
         {
-            mULRoleDesc.spriteName = tempGet.strDescImg;
-            mULRoleDesc.MakePixelPerfect();
-            mULRoleName.spriteName = tempGet.strNameImg;
-            mULRoleName.MakePixelPerfect();
+            mUSRoleDesc.spriteName = tempGet.strDescImg;
+            mUSRoleDesc.MakePixelPerfect();
+            mUSRoleName.spriteName = tempGet.strNameImg;
+            mUSRoleName.MakePixelPerfect();
         }
 
         if (null != mHallScene)

@@ -84,12 +84,12 @@ public class MissionRecords
             Debug.LogError("Error - UpdateRecord, index = " + iMissionIndex + "!");
             return;
         }
-        bool bIsNewUnlockMission = false;
+        bool bRecordChanged = false;
         // Stars and distance only go up, so a worse run never lowers the record.
         if (m_records[iMissionIndex].iStars < iStars)
         {
             m_records[iMissionIndex].iStars = iStars;
-            bIsNewUnlockMission = true;
+            bRecordChanged = true;
         }
 
         // Each task flag can only go from false to true. The record is marked dirty while the flag
@@ -97,31 +97,31 @@ public class MissionRecords
         if (!m_records[iMissionIndex].bIsFirstTaskDone)
         {
             m_records[iMissionIndex].bIsFirstTaskDone = bIsFirstTaskDone;
-            bIsNewUnlockMission = true;
+            bRecordChanged = true;
         }
 
         if (!m_records[iMissionIndex].bIsSecondTaskDone)
         {
             m_records[iMissionIndex].bIsSecondTaskDone = bIsSecondTaskDone;
-            bIsNewUnlockMission = true;
+            bRecordChanged = true;
         }
 
         if (!m_records[iMissionIndex].bIsThirdTaskDone)
         {
             m_records[iMissionIndex].bIsThirdTaskDone = bIsThirdTaskDone;
-            bIsNewUnlockMission = true;
+            bRecordChanged = true;
         }
 
         if (m_records[iMissionIndex].iDistance < iDistance)
         {
             m_records[iMissionIndex].iDistance = iDistance;
-            bIsNewUnlockMission = true;
+            bRecordChanged = true;
         }
 
         // 达成该城市获得星星的最大数量,更新任务进度
         Master.Instance().GetQuestProgress().CompleteQuest(QuestManager.QuestType.QUEST_TYPE_CHECK_STAR, iMissionIndex, m_records[iMissionIndex].iStars);
 
-        if (bIsNewUnlockMission)
+        if (bRecordChanged)
             LocalDataBaseHandle.HandleRecordItem(m_records[iMissionIndex], SQLHandle.Update);
 
         // All cities are unlocked, so there is nothing more to unlock.

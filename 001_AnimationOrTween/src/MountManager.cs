@@ -440,14 +440,14 @@ public class MountManager : MonoBehaviour {
             Debug.LogError("can not find mountConfig");
             return MountAttributeType.MOUNT_ATTRIBUTE_NULL;
         }
-        MountAttributeConfig attconfig1 = MountManager.Instance().GetAttributeTemplate(mc.iAttributeTwoID);
-        if (attconfig1 == null)
+        MountAttributeConfig attconfig2 = MountManager.Instance().GetAttributeTemplate(mc.iAttributeTwoID);
+        if (attconfig2 == null)
         {
             Debug.LogError("can not find attribute2");
             return MountAttributeType.MOUNT_ATTRIBUTE_NULL;
         }
 
-        return attconfig1.eType;
+        return attconfig2.eType;
     }
 
     public float GetMountAttributeTwoValue(int id)

@@ -101,26 +101,26 @@ public class Package
             allLocationList.Add(i);
         }
 
-        List<int> unallocationList = new List<int>();
+        List<int> usedLocationList = new List<int>();
         foreach (var item in m_ItemList)
         {
             if (item.Value.Location != -1)
             {
-                unallocationList.Add(item.Value.Location);
+                usedLocationList.Add(item.Value.Location);
             }
         }
         
         // Returns -1 when all 30 slots are taken, so callers must handle -1 as full.
-        if(unallocationList.Count == 30)
+        if(usedLocationList.Count == 30)
         {
             return -1;
         }
 
-        for (int i = 0; i < unallocationList.Count; i++)
+        for (int i = 0; i < usedLocationList.Count; i++)
         {
-            if (allLocationList.Contains(unallocationList[i]))
+            if (allLocationList.Contains(usedLocationList[i]))
             {
-                allLocationList.Remove(unallocationList[i]);
+                allLocationList.Remove(usedLocationList[i]);
             }
         }
 

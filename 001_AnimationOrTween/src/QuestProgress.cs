@@ -177,9 +177,9 @@ public class QuestProgress
         // follows chain order rather than insertion order.
         m_mainDoing.Sort(delegate(MainDoingQuest info1, MainDoingQuest info2)
         {
-            int count1 = QuestManager.Instance().GetQuestOriginID(info1.nQuestID);
-            int count2 = QuestManager.Instance().GetQuestOriginID(info2.nQuestID);
-            return count1.CompareTo(count2);
+            int originID1 = QuestManager.Instance().GetQuestOriginID(info1.nQuestID);
+            int originID2 = QuestManager.Instance().GetQuestOriginID(info2.nQuestID);
+            return originID1.CompareTo(originID2);
         });
     }
 
@@ -494,35 +494,35 @@ public class QuestProgress
         List<int> nextQuest = new List<int>();
         //查找主线是否有滞后
         //查找是否可以列入滞后列表
-        foreach (int randID in originIDForName)
+        foreach (int originID in originIDForName)
         {
-            bool bContain = true;
+            bool bNotInProgress = true;
 
             foreach (MainDoingQuest mainDoingQuest in m_mainDoing)
             {
                 int queueID = QuestManager.Instance().GetQuestOriginID(mainDoingQuest.nQuestID);
-                if (randID == queueID)
+                if (originID == queueID)
                 {
-                    bContain = false;
+                    bNotInProgress = false;
                     break;
                 }
             }
-            if (bContain)
+            if (bNotInProgress)
             {
-                nextQuest.Add(randID);
+                nextQuest.Add(originID);
             }
         }
 
         int nMainCount = QuestManager.Instance().GetMainQuestCount();
 
-        foreach (int randID in nextQuest)
+        foreach (int originID in nextQuest)
         {
             if (nLeft == 0)
             {
                 break;
             }
 
-            int nextQuestID = randID;
+            int nextQuestID = originID;
             // Walks the chain at most nMainCount steps, so a looping chain config cannot spin
             // forever. The first quest that is neither in progress nor finished is added.
             for (int i = 0; i < nMainCount; i++)

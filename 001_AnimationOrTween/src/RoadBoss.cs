@@ -255,10 +255,10 @@ public class RoadBoss : MonoBehaviour
             m_status = RoadBossStatus.ROAD_BOSS_STOP;
             m_isBossKillMaster = true;
             PlayAnimation(AnimationType.ANIMATION_KILL_MASTER);
-            ActionController cLife = collisionInfo.gameObject.GetComponent<ActionController>();
-            if (cLife != null)
+            ActionController masterAction = collisionInfo.gameObject.GetComponent<ActionController>();
+            if (masterAction != null)
             {
-                cLife.Die();
+                masterAction.Die();
             }
         }
         else if (collisionInfo.tag.Equals("BeatBossWeapon"))
@@ -286,13 +286,13 @@ public class RoadBoss : MonoBehaviour
         }
         else if (collisionInfo.tag.Equals("SendMonsterTrigger"))
         {
-            RoadBossSendTrigger boss = collisionInfo.transform.GetComponent<RoadBossSendTrigger>();
-            if (boss != null)
+            RoadBossSendTrigger sendTrigger = collisionInfo.transform.GetComponent<RoadBossSendTrigger>();
+            if (sendTrigger != null)
             {
                 PlayAnimation(AnimationType.ANIMATION_SEND_SMALL);
                 // Minions get the boss's chase speed as their base, plus the trigger's extra
                 // speeds.
-                CreateSmallMonster(m_speedTwo, boss.m_secondSpeed, boss.m_thirdSpeed, boss.m_fristTime, boss.m_liveTime, boss.m_name, boss.m_channel, boss.m_rate);
+                CreateSmallMonster(m_speedTwo, sendTrigger.m_secondSpeed, sendTrigger.m_thirdSpeed, sendTrigger.m_fristTime, sendTrigger.m_liveTime, sendTrigger.m_name, sendTrigger.m_channel, sendTrigger.m_rate);
             }
         }
     }
@@ -371,16 +371,16 @@ public class RoadBoss : MonoBehaviour
         GameObject monster = LoadAssetManager.Instance().GetGameObj("Pig02Boss");
         if (monster != null)
         {
-            RoadBossSendMonster boss = monster.GetComponent<RoadBossSendMonster>();
+            RoadBossSendMonster minion = monster.GetComponent<RoadBossSendMonster>();
             Vector3 position = this.transform.position;
             // The minion appears 4 units ahead of the boss, facing the same way.
             position = position + this.transform.forward * 4;
             monster.transform.position = position;
             monster.transform.rotation = this.transform.rotation;
 
-            if (boss != null)
+            if (minion != null)
             {
-                boss.SetAttributes(speedOne, speedTwo, speedThree, liveTime, timeOne);
+                minion.SetAttributes(speedOne, speedTwo, speedThree, liveTime, timeOne);
             }
 
             switch (channel)

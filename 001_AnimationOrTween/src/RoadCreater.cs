@@ -375,10 +375,10 @@ public class RoadCreater : MonoBehaviour
 		}
 
 		//spline path right
-		XmlNode xmlExtendPath = xmlRoot.SelectSingleNode("PATH_RIGHT");
-		if (xmlExtendPath != null)
+		XmlNode xmlPathRight = xmlRoot.SelectSingleNode("PATH_RIGHT");
+		if (xmlPathRight != null)
 		{
-			foreach (XmlNode node in xmlExtendPath.ChildNodes)
+			foreach (XmlNode node in xmlPathRight.ChildNodes)
 			{
 				RoadPathNodeConfig nodeConfig = new RoadPathNodeConfig();
 				nodeConfig.nodeName = node.Name;

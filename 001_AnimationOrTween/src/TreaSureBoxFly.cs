@@ -76,9 +76,9 @@ public class TreaSureBoxFly : MonoBehaviour {
         // reparents it beside the target icon.
         Vector3 screenPos = Camera.main.WorldToScreenPoint(transform.position);
         screenPos.z = 0;
-        Vector3 localPos = m_camera.ScreenToWorldPoint(screenPos);
+        Vector3 worldPos = m_camera.ScreenToWorldPoint(screenPos);
         transform.parent = m_endObj.transform.parent;
-        transform.position = localPos;
+        transform.position = worldPos;
 
 
         // Constant-velocity straight line; m_flyTime must be non-zero.

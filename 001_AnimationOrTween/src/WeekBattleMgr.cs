@@ -108,17 +108,17 @@ public class WeekBattleMgr : MonoBehaviour
     public int GetWorldRankPercent(int nCurScore)
     {
         int nCurPercent = 100;
-        bool bSmallThanFirst = false;
+        bool bReachedLevel = false;
         for (int i = 0; i < mWorldRankLevelList.Count; i++ )
         {
             if (nCurScore >= mWorldRankLevelList[i])
             {
                 nCurPercent -= i * 10;
-                bSmallThanFirst = true;
+                bReachedLevel = true;
                 break;
             }
         }
-        if (!bSmallThanFirst)
+        if (!bReachedLevel)
         {
             nCurPercent = 1;
         }
