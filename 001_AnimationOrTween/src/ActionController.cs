@@ -730,7 +730,7 @@ public class ActionController : MonoBehaviour
         GameObject obj = GameObject.Find("FingerEvent");
         if (obj != null)
         {
-            m_FingerDetector = (FingerMotionDetector)obj.GetComponent<FingerMotionDetector>();
+            m_FingerDetector = obj.GetComponent<FingerMotionDetector>();
             if (m_FingerDetector != null)
             {
                 m_FingerDetector.OnFingerMove += OnFingerMove;

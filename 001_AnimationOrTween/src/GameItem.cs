@@ -79,7 +79,7 @@ public class GameItem : MonoBehaviour {
 					{
 						BufferType type = BufferType.BUF_MAGNET;
 						MagnetBuffer buffer = mBuffCon.AddBuffer(type) as MagnetBuffer;
-						if (buffer != null && buffer as MagnetBuffer != null)
+						if (buffer != null)
 						{
 							//增加吸铁石的距离
 							float nMagnetTime = mTemplateData.m_nDuration / 1000.0f;

@@ -499,8 +499,7 @@ public class GameUI : MonoBehaviour
 
                 // Starts at slot life, so slots from life to 4 pop. The tweens fire on the
                 // Heart child, which was just set active.
-                int beganPos = life;
-                for (int i = beganPos; i < 5; i++)
+                for (int i = life; i < 5; i++)
                 {
                     // 播放爆炸
                     Transform heart_life_1 = mHeartList[i].transform.FindChild("Heart");

@@ -606,7 +606,7 @@ public class HallUI : MonoBehaviour
         // was last shown as locked. It is empty until a locked role has been displayed.
         if (mRolePriceList.Count == 0)
         {
-            Debug.LogError(string.Format("-----Role [{0}] Sale Price err!", (int)Master.Instance().CurRoleID));
+            Debug.LogError(string.Format("-----Role [{0}] Sale Price err!", Master.Instance().CurRoleID));
             return;
         }
         //第一种开锁方式
@@ -1116,7 +1116,7 @@ public class HallUI : MonoBehaviour
             mRolePriceList.AddRange(mMasterUniqueAttribute.RolePriceList_Android);
             if (mRolePriceList.Count == 0)
             {
-                Debug.LogError(string.Format("Role[{0}] Sale Price Err!", (int)Master.Instance().CurRoleID));
+                Debug.LogError(string.Format("Role[{0}] Sale Price Err!", Master.Instance().CurRoleID));
                 return;
             }
             mObjPrice1.SetActive(true);

@@ -85,7 +85,7 @@ public class MessageBox : MonoBehaviour
 
     public void DelTop()
     {
-        GameObject obj = m_dlgList[m_dlgList.Count - 1] as GameObject;
+        GameObject obj = m_dlgList[m_dlgList.Count - 1];
 
         if (obj != null)
         {

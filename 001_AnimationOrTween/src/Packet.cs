@@ -309,7 +309,7 @@ public class Packet
 
         if (m_nRPos + 1 <= m_nWPos)
         {
-            value = (byte)m_szBuffer[m_nRPos];
+            value = m_szBuffer[m_nRPos];
             m_nRPos += 1;
         }
 

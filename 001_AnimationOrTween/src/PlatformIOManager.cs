@@ -147,23 +147,23 @@ public class PlatformIOManager : MonoBehaviour
        
         if (node.nID == 1)
         {
-            StatisticManager.Instance().ReportEvent_pay((int)node.nRMBPrice.Value, SMS_PAY_TYPE.DIAMOND20);
+            StatisticManager.Instance().ReportEvent_pay(node.nRMBPrice.Value, SMS_PAY_TYPE.DIAMOND20);
         }
         else if (node.nID == 2)
         {
-            StatisticManager.Instance().ReportEvent_pay((int)node.nRMBPrice.Value, SMS_PAY_TYPE.DIAMOND70);
+            StatisticManager.Instance().ReportEvent_pay(node.nRMBPrice.Value, SMS_PAY_TYPE.DIAMOND70);
         }
         else if (node.nID == 3)
         {
-            StatisticManager.Instance().ReportEvent_pay((int)node.nRMBPrice.Value, SMS_PAY_TYPE.DIAMOND140);
+            StatisticManager.Instance().ReportEvent_pay(node.nRMBPrice.Value, SMS_PAY_TYPE.DIAMOND140);
         }
         else if (node.nID == 4)
         {
-            StatisticManager.Instance().ReportEvent_pay((int)node.nRMBPrice.Value, SMS_PAY_TYPE.DIAMOND50GOLD5000);
+            StatisticManager.Instance().ReportEvent_pay(node.nRMBPrice.Value, SMS_PAY_TYPE.DIAMOND50GOLD5000);
         }
         else if (node.nID == 5)
         {
-            StatisticManager.Instance().ReportEvent_pay((int)node.nRMBPrice.Value, SMS_PAY_TYPE.GOLD5000);
+            StatisticManager.Instance().ReportEvent_pay(node.nRMBPrice.Value, SMS_PAY_TYPE.GOLD5000);
         }
     }
 

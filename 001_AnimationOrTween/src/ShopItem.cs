@@ -258,7 +258,7 @@ public class ShopItem : MonoBehaviour
                 return;
             }
 
-            if ((int)m_PriceList[0].m_nPrice > Master.Instance().GetPackage().GetItemCount(m_PriceList[0].m_PriceType))
+            if (m_PriceList[0].m_nPrice > Master.Instance().GetPackage().GetItemCount(m_PriceList[0].m_PriceType))
             {
                 if (m_PriceList.Count == 2)
                 {
@@ -272,24 +272,24 @@ public class ShopItem : MonoBehaviour
             else
             {
                 //扣钱
-                Master.Instance().GetPackage().UpdateItemCount(m_PriceList[0].m_PriceType, (-1) * (int)m_PriceList[0].m_nPrice);
+                Master.Instance().GetPackage().UpdateItemCount(m_PriceList[0].m_PriceType, (-1) * m_PriceList[0].m_nPrice);
                 //得到物品
                 Master.Instance().GetPackage().UpdateItemCount(m_ShopInfoList[0].nID, m_ShopInfoList[0].nCount);
                 Master.Instance().GetPackage().UpdateItemCount(m_ShopInfoList[1].nID, m_ShopInfoList[1].nCount);
                 //统计相关
-                StatisticManager.Instance().ReportEvent_items(m_PriceList[0].m_PriceType, (-1) * (int)m_PriceList[0].m_nPrice, EStatGetWay.ShopUse);
+                StatisticManager.Instance().ReportEvent_items(m_PriceList[0].m_PriceType, (-1) * m_PriceList[0].m_nPrice, EStatGetWay.ShopUse);
                 StatisticManager.Instance().ReportEvent_items(m_ShopInfoList[0].nID, m_ShopInfoList[0].nCount, EStatGetWay.ShopGet);
                 StatisticManager.Instance().ReportEvent_items(m_ShopInfoList[1].nID, m_ShopInfoList[1].nCount, EStatGetWay.ShopGet);
 
                 TemplateData data = ItemMgr.Instance().GetItemTemplateData(m_ShopInfoList[0].nID);
                 if (data != null)
                 {
-                    StatisticManager.Instance().ReportGameEvent_OnGameShop(data.m_EType.ToString(), m_ShopInfoList[0].nID, m_ShopInfoList[0].nCount, ((int)m_PriceList[0].m_nPrice) / 1000);
+                    StatisticManager.Instance().ReportGameEvent_OnGameShop(data.m_EType.ToString(), m_ShopInfoList[0].nID, m_ShopInfoList[0].nCount, m_PriceList[0].m_nPrice / 1000);
                 }
                 data = ItemMgr.Instance().GetItemTemplateData(m_ShopInfoList[1].nID);
                 if (data != null)
                 {
-                    StatisticManager.Instance().ReportGameEvent_OnGameShop(data.m_EType.ToString(), m_ShopInfoList[1].nID, m_ShopInfoList[1].nCount, ((int)m_PriceList[0].m_nPrice) / 1000);
+                    StatisticManager.Instance().ReportGameEvent_OnGameShop(data.m_EType.ToString(), m_ShopInfoList[1].nID, m_ShopInfoList[1].nCount, m_PriceList[0].m_nPrice / 1000);
                 }
             }
         }
@@ -301,22 +301,22 @@ public class ShopItem : MonoBehaviour
                 return;
             }
 
-            if ((int)m_PriceList[0].m_nPrice > Master.Instance().GetPackage().GetItemCount(m_PriceList[0].m_PriceType))
+            if (m_PriceList[0].m_nPrice > Master.Instance().GetPackage().GetItemCount(m_PriceList[0].m_PriceType))
             {
                 OpenPayUI(m_PriceList[0].m_PriceType, m_PriceList[0].m_nPrice);
             }
             else
             {
-                Master.Instance().GetPackage().UpdateItemCount(m_PriceList[0].m_PriceType, (-1) * (int)m_PriceList[0].m_nPrice);
+                Master.Instance().GetPackage().UpdateItemCount(m_PriceList[0].m_PriceType, (-1) * m_PriceList[0].m_nPrice);
                 Master.Instance().GetPackage().UpdateItemCount(m_ShopInfoList[0].nID, m_ShopInfoList[0].nCount);
 
-                StatisticManager.Instance().ReportEvent_items(m_PriceList[0].m_PriceType, (-1) * (int)m_PriceList[0].m_nPrice, EStatGetWay.ShopUse);
+                StatisticManager.Instance().ReportEvent_items(m_PriceList[0].m_PriceType, (-1) * m_PriceList[0].m_nPrice, EStatGetWay.ShopUse);
                 StatisticManager.Instance().ReportEvent_items(m_ShopInfoList[0].nID, m_ShopInfoList[0].nCount, EStatGetWay.ShopGet);
 
                 TemplateData data = ItemMgr.Instance().GetItemTemplateData(m_ShopInfoList[0].nID);
                 if (data != null)
                 {
-                    StatisticManager.Instance().ReportGameEvent_OnGameShop(data.m_EType.ToString(), m_ShopInfoList[0].nID, m_ShopInfoList[0].nCount, ((int)m_PriceList[0].m_nPrice) / 1000);
+                    StatisticManager.Instance().ReportGameEvent_OnGameShop(data.m_EType.ToString(), m_ShopInfoList[0].nID, m_ShopInfoList[0].nCount, m_PriceList[0].m_nPrice / 1000);
                 }
             }
         }

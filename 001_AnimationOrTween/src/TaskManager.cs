@@ -31,7 +31,7 @@ public class TaskManager : MonoBehaviour {
     {
         if (s_Instance == null)
         {
-            s_Instance = KernelManager.Instance().AddKernel<TaskManager>() as TaskManager;
+            s_Instance = KernelManager.Instance().AddKernel<TaskManager>();
         }
 
         return s_Instance;
