@@ -616,7 +616,7 @@ public class CommunMgr : MonoBehaviour
     private void SendMessageToHubServer()
     {
 
-        Packet cPacket = new Packet(20000);
+        Packet cPacket = new Packet((UInt32)PROTOCOL.CS_SC_GetLoginServerInfo);
         cPacket.WriteString(this.machineID);
         CallBackEventArgs callBackEventArgs = new CallBackEventArgs();
         callBackEventArgs.ReceiveCallBackEvent += this.GetLoginInfoCallBack;
@@ -670,7 +670,7 @@ public class CommunMgr : MonoBehaviour
                     var socket = m_cSocketDic[SocketMessageSendCenter.socketName];
                     socket.OpenHeartBeat = true;
                     socket.HeartBeatCycle = 30f;
-                    socket.HeartBeatProtocolID = 9998;
+                    socket.HeartBeatProtocolID = (UInt32)PROTOCOL.CS_HEARTBEAT;
                 }
                 else
                 {

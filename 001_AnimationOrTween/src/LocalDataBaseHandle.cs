@@ -112,7 +112,7 @@ public class LocalDataBaseHandle {
 		Dictionary<AchievementsMgr.AchievementsType, List<AchievementsData>> dicAchievementsData = new Dictionary<AchievementsMgr.AchievementsType, List<AchievementsData>>();
 		// Buckets are made for types 1 to 12 only. A stored type outside that range has no bucket,
 		// and adding it will throw.
-		for( int i=1; i<13; i++ )
+		for( int i=1; i<(int)AchievementsMgr.AchievementsType.ACH_TYPE_MAX; i++ )
 		{
 			List<AchievementsData> listAchievementsData = new List<AchievementsData>();
 			dicAchievementsData.Add( (AchievementsMgr.AchievementsType)i, listAchievementsData );

@@ -214,7 +214,7 @@ public class BoxAward
 			TemplateData temp = ItemMgr.Instance().GetItemTemplateData(p.Value.nID);
 			if(temp != null)
 			{
-				if((int)temp.m_EType > 100)
+				if(temp.m_EType > EItemType.IT_MONEY_PRICE)
 				{
 					ret = true;
 					break;
@@ -231,7 +231,7 @@ public class BoxAward
 			TemplateData itemTemp = ItemMgr.Instance().GetItemTemplateData(p.Value.nID);
 			// Held kinds are matched back to their config entries by ID, keeping each entry's own
 			// weight and min/max range.
-			if ((int)itemTemp.m_EType < 100) 
+			if (itemTemp.m_EType < EItemType.IT_MONEY_PRICE) 
 			{
 				foreach(BoxAwardData mp in mDefaultBoxAwardData)
 				{
@@ -290,7 +290,7 @@ public class BoxAward
 			{
 				// Only non-pet item types, below 100, enter the pool. Entries without a template
 				// are skipped.
-				if ((int)itemTemp.m_EType < 100) 
+				if (itemTemp.m_EType < EItemType.IT_MONEY_PRICE) 
 				{
 					ran.Add(p);
 				}
