@@ -106,7 +106,7 @@ public class PayUIModel : MonoBehaviour {
     /// Waits one frame before destroying, so the object is not torn down inside its own click
     /// callback.
     /// </summary>
-    IEnumerator OpenOtherUI()
+    IEnumerator CloseOnNextFrame()
     {
         yield return new WaitForSeconds( 0.0f );
         Debug.Log( "-----OnBtnClose PayUI_2-----");
@@ -117,7 +117,7 @@ public class PayUIModel : MonoBehaviour {
     void OnBtnClose(GameObject obj)
     {
         Debug.Log( "-----OnBtnClose PayUI_1-----");
-        StartCoroutine(OpenOtherUI());
+        StartCoroutine(CloseOnNextFrame());
     }
     /// <summary>
     /// The plan is taken from the PayNodeInfoUI on the button's parent, the Item object that
