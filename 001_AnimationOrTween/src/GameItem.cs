@@ -72,9 +72,6 @@ public class GameItem : MonoBehaviour {
 				bCanClick = false;
 				//减少道具
 				mMaster.GetPackage().UpdateItemCount(mTemplateData.m_EType, -1);
-				// The same usage event is reported again at the end of this branch, so one tap
-				// reports it twice.
-				StatisticManager.Instance().ReportEvent_items(mTemplateData.m_EType, -1, EStatGetWay.UseInGame);
 				//使用道具
 				if (mTemplateData.m_EType == EItemType.IT_BUF_MAGNET)
 				{
@@ -82,7 +79,7 @@ public class GameItem : MonoBehaviour {
 					{
 						BufferType type = BufferType.BUF_MAGNET;
 						MagnetBuffer buffer = mBuffCon.AddBuffer(type) as MagnetBuffer;
-						if (buffer != null && buffer as MagnetBuffer != null)
+						if (buffer != null)
 						{
 							//增加吸铁石的距离
 							float nMagnetTime = mTemplateData.m_nDuration / 1000.0f;
@@ -203,10 +200,10 @@ public class GameItem : MonoBehaviour {
 		{
 			return;
 		}
-		GameObject mMaster = GameObject.FindGameObjectWithTag(Master.Instance().MasterTag);
-		if (mMaster != null)
+		GameObject mMasterObj = GameObject.FindGameObjectWithTag(Master.Instance().MasterTag);
+		if (mMasterObj != null)
 		{
-			mBufCon = mMaster.GetComponent<BufferController>();
+			mBufCon = mMasterObj.GetComponent<BufferController>();
 		}
 
 		if (mBufCon != null)

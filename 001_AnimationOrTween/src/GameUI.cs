@@ -475,8 +475,8 @@ public class GameUI : MonoBehaviour
             else if (life < 5)
             {
                 // 六个生命变成5个
-                int level = nOldLife - 5;
-                for (int i = 0; i < level; i++)
+                int nOldPetLife = nOldLife - 5;
+                for (int i = 0; i < nOldPetLife; i++)
                 {
                     ShowRoleLife(mHeartList[i], true, true);
 
@@ -497,10 +497,9 @@ public class GameUI : MonoBehaviour
                     }
                 }
 
-                // Starts one slot below life, so slot life-1 pops too. The tweens fire on the
+                // Starts at slot life, so slots from life to 4 pop. The tweens fire on the
                 // Heart child, which was just set active.
-                int beganPos = life > 0 ? life - 1 : life;
-                for (int i = beganPos; i < 5; i++)
+                for (int i = life; i < 5; i++)
                 {
                     // 播放爆炸
                     Transform heart_life_1 = mHeartList[i].transform.FindChild("Heart");

@@ -214,7 +214,7 @@ public class BoxAward
 			TemplateData temp = ItemMgr.Instance().GetItemTemplateData(p.Value.nID);
 			if(temp != null)
 			{
-				if((int)temp.m_EType > 100)
+				if(temp.m_EType > EItemType.IT_MONEY_PRICE)
 				{
 					ret = true;
 					break;
@@ -231,7 +231,7 @@ public class BoxAward
 			TemplateData itemTemp = ItemMgr.Instance().GetItemTemplateData(p.Value.nID);
 			// Held kinds are matched back to their config entries by ID, keeping each entry's own
 			// weight and min/max range.
-			if ((int)itemTemp.m_EType < 100) 
+			if (itemTemp.m_EType < EItemType.IT_MONEY_PRICE) 
 			{
 				foreach(BoxAwardData mp in mDefaultBoxAwardData)
 				{
@@ -245,14 +245,14 @@ public class BoxAward
 		}
 		
 		RewardData curPer = new RewardData();
-		int hundred = 0;
+		int totalWeight = 0;
 		for(int q = 0; q < ran.Count; q++)//随机整数
 		{
 			// Weights are scaled by 100, so a pool of entries at 30 and 20 gives a roll from 0 to
 			// 4999.
-			hundred += ran[q].iPercent*100;
+			totalWeight += ran[q].iPercent*100;
 		}
-		int intRan = Random.Range(0,hundred);
+		int intRan = Random.Range(0,totalWeight);
 		int a = 0;
 		int b = 0;
 		for(int y = 0; y < ran.Count; y++)//判断
@@ -290,19 +290,19 @@ public class BoxAward
 			{
 				// Only non-pet item types, below 100, enter the pool. Entries without a template
 				// are skipped.
-				if ((int)itemTemp.m_EType < 100) 
+				if (itemTemp.m_EType < EItemType.IT_MONEY_PRICE) 
 				{
 					ran.Add(p);
 				}
 			}
 		}
-		int hundred = 0;
+		int totalWeight = 0;
 		for(int i = 0; i < ran.Count; i++)
 		{
-			hundred += ran[i].iPercent*100;
+			totalWeight += ran[i].iPercent*100;
 		}
 		RewardData per = new RewardData();
-		int intRan = Random.Range(0,hundred);
+		int intRan = Random.Range(0,totalWeight);
 		int a = 0;
 		int b = 0;
 		for(int q = 0; q < ran.Count; q++)
