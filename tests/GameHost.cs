@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using UnityEngine;
@@ -31,6 +32,8 @@ static class GameHost
 	{
 		if (s_Booted) return;
 		s_Booted = true;
+		// A device whose locale writes decimals with a comma, as many players' do.
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		// A fresh save for each test run, in its own folder.
 		string work = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(work);

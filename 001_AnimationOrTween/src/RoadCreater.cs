@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -290,39 +291,39 @@ public class RoadCreater : MonoBehaviour
 		XmlNode xmlAnchor = xmlRoot.SelectSingleNode("NEXTANCHOR");
 		if (xmlAnchor != null)
 		{
-			// Convert.ToSingle uses the current culture, so decimal separators in the file must
-			// match it; a missing child element throws on InnerText.
-			config.nextAnchorPosition.x = System.Convert.ToSingle(xmlAnchor.SelectSingleNode("PositionX").InnerText);
-			config.nextAnchorPosition.y = System.Convert.ToSingle(xmlAnchor.SelectSingleNode("PositionY").InnerText);
-			config.nextAnchorPosition.z = System.Convert.ToSingle(xmlAnchor.SelectSingleNode("PositionZ").InnerText);
+			// Numbers are read with the invariant culture, as the files write them ("-2.5") on any
+			// device locale; a missing child element throws on InnerText.
+			config.nextAnchorPosition.x = System.Convert.ToSingle(xmlAnchor.SelectSingleNode("PositionX").InnerText, CultureInfo.InvariantCulture);
+			config.nextAnchorPosition.y = System.Convert.ToSingle(xmlAnchor.SelectSingleNode("PositionY").InnerText, CultureInfo.InvariantCulture);
+			config.nextAnchorPosition.z = System.Convert.ToSingle(xmlAnchor.SelectSingleNode("PositionZ").InnerText, CultureInfo.InvariantCulture);
 
-			config.nextAnchorRotation.x = System.Convert.ToSingle(xmlAnchor.SelectSingleNode("RotationX").InnerText);
-			config.nextAnchorRotation.y = System.Convert.ToSingle(xmlAnchor.SelectSingleNode("RotationY").InnerText);
-			config.nextAnchorRotation.z = System.Convert.ToSingle(xmlAnchor.SelectSingleNode("RotationZ").InnerText);
+			config.nextAnchorRotation.x = System.Convert.ToSingle(xmlAnchor.SelectSingleNode("RotationX").InnerText, CultureInfo.InvariantCulture);
+			config.nextAnchorRotation.y = System.Convert.ToSingle(xmlAnchor.SelectSingleNode("RotationY").InnerText, CultureInfo.InvariantCulture);
+			config.nextAnchorRotation.z = System.Convert.ToSingle(xmlAnchor.SelectSingleNode("RotationZ").InnerText, CultureInfo.InvariantCulture);
 		}
 		
 		XmlNode xmlAnchorLeft = xmlRoot.SelectSingleNode("NEXTANCHOR_LEFT");
 		if (xmlAnchorLeft != null)
 		{
-			config.nextAnchorLeftPosition.x = System.Convert.ToSingle(xmlAnchorLeft.SelectSingleNode("PositionX").InnerText);
-			config.nextAnchorLeftPosition.y = System.Convert.ToSingle(xmlAnchorLeft.SelectSingleNode("PositionY").InnerText);
-			config.nextAnchorLeftPosition.z = System.Convert.ToSingle(xmlAnchorLeft.SelectSingleNode("PositionZ").InnerText);
+			config.nextAnchorLeftPosition.x = System.Convert.ToSingle(xmlAnchorLeft.SelectSingleNode("PositionX").InnerText, CultureInfo.InvariantCulture);
+			config.nextAnchorLeftPosition.y = System.Convert.ToSingle(xmlAnchorLeft.SelectSingleNode("PositionY").InnerText, CultureInfo.InvariantCulture);
+			config.nextAnchorLeftPosition.z = System.Convert.ToSingle(xmlAnchorLeft.SelectSingleNode("PositionZ").InnerText, CultureInfo.InvariantCulture);
 
-			config.nextAnchorLeftRotation.x = System.Convert.ToSingle(xmlAnchorLeft.SelectSingleNode("RotationX").InnerText);
-			config.nextAnchorLeftRotation.y = System.Convert.ToSingle(xmlAnchorLeft.SelectSingleNode("RotationY").InnerText);
-			config.nextAnchorLeftRotation.z = System.Convert.ToSingle(xmlAnchorLeft.SelectSingleNode("RotationZ").InnerText);
+			config.nextAnchorLeftRotation.x = System.Convert.ToSingle(xmlAnchorLeft.SelectSingleNode("RotationX").InnerText, CultureInfo.InvariantCulture);
+			config.nextAnchorLeftRotation.y = System.Convert.ToSingle(xmlAnchorLeft.SelectSingleNode("RotationY").InnerText, CultureInfo.InvariantCulture);
+			config.nextAnchorLeftRotation.z = System.Convert.ToSingle(xmlAnchorLeft.SelectSingleNode("RotationZ").InnerText, CultureInfo.InvariantCulture);
 		}
 
 		XmlNode xmlAnchorRight = xmlRoot.SelectSingleNode("NEXTANCHOR_RIGHT");
 		if (xmlAnchorRight != null)
 		{
-			config.nextAnchorRightPosition.x = System.Convert.ToSingle(xmlAnchorRight.SelectSingleNode("PositionX").InnerText);
-			config.nextAnchorRightPosition.y = System.Convert.ToSingle(xmlAnchorRight.SelectSingleNode("PositionY").InnerText);
-			config.nextAnchorRightPosition.z = System.Convert.ToSingle(xmlAnchorRight.SelectSingleNode("PositionZ").InnerText);
+			config.nextAnchorRightPosition.x = System.Convert.ToSingle(xmlAnchorRight.SelectSingleNode("PositionX").InnerText, CultureInfo.InvariantCulture);
+			config.nextAnchorRightPosition.y = System.Convert.ToSingle(xmlAnchorRight.SelectSingleNode("PositionY").InnerText, CultureInfo.InvariantCulture);
+			config.nextAnchorRightPosition.z = System.Convert.ToSingle(xmlAnchorRight.SelectSingleNode("PositionZ").InnerText, CultureInfo.InvariantCulture);
 
-			config.nextAnchorRightRotation.x = System.Convert.ToSingle(xmlAnchorRight.SelectSingleNode("RotationX").InnerText);
-			config.nextAnchorRightRotation.y = System.Convert.ToSingle(xmlAnchorRight.SelectSingleNode("RotationY").InnerText);
-			config.nextAnchorRightRotation.z = System.Convert.ToSingle(xmlAnchorRight.SelectSingleNode("RotationZ").InnerText);
+			config.nextAnchorRightRotation.x = System.Convert.ToSingle(xmlAnchorRight.SelectSingleNode("RotationX").InnerText, CultureInfo.InvariantCulture);
+			config.nextAnchorRightRotation.y = System.Convert.ToSingle(xmlAnchorRight.SelectSingleNode("RotationY").InnerText, CultureInfo.InvariantCulture);
+			config.nextAnchorRightRotation.z = System.Convert.ToSingle(xmlAnchorRight.SelectSingleNode("RotationZ").InnerText, CultureInfo.InvariantCulture);
 		}
 
 		//spline path
@@ -342,13 +343,13 @@ public class RoadCreater : MonoBehaviour
 			RoadPathNodeConfig nodeConfig = new RoadPathNodeConfig();
 			nodeConfig.nodeName = node.Name;
 
-			nodeConfig.position.x = System.Convert.ToSingle(node.SelectSingleNode("PositionX").InnerText);
-			nodeConfig.position.y = System.Convert.ToSingle(node.SelectSingleNode("PositionY").InnerText);
-			nodeConfig.position.z = System.Convert.ToSingle(node.SelectSingleNode("PositionZ").InnerText);
+			nodeConfig.position.x = System.Convert.ToSingle(node.SelectSingleNode("PositionX").InnerText, CultureInfo.InvariantCulture);
+			nodeConfig.position.y = System.Convert.ToSingle(node.SelectSingleNode("PositionY").InnerText, CultureInfo.InvariantCulture);
+			nodeConfig.position.z = System.Convert.ToSingle(node.SelectSingleNode("PositionZ").InnerText, CultureInfo.InvariantCulture);
 
-			nodeConfig.rotation.x = System.Convert.ToSingle(node.SelectSingleNode("RotationX").InnerText);
-			nodeConfig.rotation.y = System.Convert.ToSingle(node.SelectSingleNode("RotationY").InnerText);
-			nodeConfig.rotation.z = System.Convert.ToSingle(node.SelectSingleNode("RotationZ").InnerText);
+			nodeConfig.rotation.x = System.Convert.ToSingle(node.SelectSingleNode("RotationX").InnerText, CultureInfo.InvariantCulture);
+			nodeConfig.rotation.y = System.Convert.ToSingle(node.SelectSingleNode("RotationY").InnerText, CultureInfo.InvariantCulture);
+			nodeConfig.rotation.z = System.Convert.ToSingle(node.SelectSingleNode("RotationZ").InnerText, CultureInfo.InvariantCulture);
 
 			config.pathConfigs.Add(nodeConfig);
 		}
@@ -362,13 +363,13 @@ public class RoadCreater : MonoBehaviour
 				RoadPathNodeConfig nodeConfig = new RoadPathNodeConfig();
 				nodeConfig.nodeName = node.Name;
 
-				nodeConfig.position.x = System.Convert.ToSingle(node.SelectSingleNode("PositionX").InnerText);
-				nodeConfig.position.y = System.Convert.ToSingle(node.SelectSingleNode("PositionY").InnerText);
-				nodeConfig.position.z = System.Convert.ToSingle(node.SelectSingleNode("PositionZ").InnerText);
+				nodeConfig.position.x = System.Convert.ToSingle(node.SelectSingleNode("PositionX").InnerText, CultureInfo.InvariantCulture);
+				nodeConfig.position.y = System.Convert.ToSingle(node.SelectSingleNode("PositionY").InnerText, CultureInfo.InvariantCulture);
+				nodeConfig.position.z = System.Convert.ToSingle(node.SelectSingleNode("PositionZ").InnerText, CultureInfo.InvariantCulture);
 
-				nodeConfig.rotation.x = System.Convert.ToSingle(node.SelectSingleNode("RotationX").InnerText);
-				nodeConfig.rotation.y = System.Convert.ToSingle(node.SelectSingleNode("RotationY").InnerText);
-				nodeConfig.rotation.z = System.Convert.ToSingle(node.SelectSingleNode("RotationZ").InnerText);
+				nodeConfig.rotation.x = System.Convert.ToSingle(node.SelectSingleNode("RotationX").InnerText, CultureInfo.InvariantCulture);
+				nodeConfig.rotation.y = System.Convert.ToSingle(node.SelectSingleNode("RotationY").InnerText, CultureInfo.InvariantCulture);
+				nodeConfig.rotation.z = System.Convert.ToSingle(node.SelectSingleNode("RotationZ").InnerText, CultureInfo.InvariantCulture);
 
 				config.pathLeftConfigs.Add(nodeConfig);
 			}
@@ -383,13 +384,13 @@ public class RoadCreater : MonoBehaviour
 				RoadPathNodeConfig nodeConfig = new RoadPathNodeConfig();
 				nodeConfig.nodeName = node.Name;
 
-				nodeConfig.position.x = System.Convert.ToSingle(node.SelectSingleNode("PositionX").InnerText);
-				nodeConfig.position.y = System.Convert.ToSingle(node.SelectSingleNode("PositionY").InnerText);
-				nodeConfig.position.z = System.Convert.ToSingle(node.SelectSingleNode("PositionZ").InnerText);
+				nodeConfig.position.x = System.Convert.ToSingle(node.SelectSingleNode("PositionX").InnerText, CultureInfo.InvariantCulture);
+				nodeConfig.position.y = System.Convert.ToSingle(node.SelectSingleNode("PositionY").InnerText, CultureInfo.InvariantCulture);
+				nodeConfig.position.z = System.Convert.ToSingle(node.SelectSingleNode("PositionZ").InnerText, CultureInfo.InvariantCulture);
 
-				nodeConfig.rotation.x = System.Convert.ToSingle(node.SelectSingleNode("RotationX").InnerText);
-				nodeConfig.rotation.y = System.Convert.ToSingle(node.SelectSingleNode("RotationY").InnerText);
-				nodeConfig.rotation.z = System.Convert.ToSingle(node.SelectSingleNode("RotationZ").InnerText);
+				nodeConfig.rotation.x = System.Convert.ToSingle(node.SelectSingleNode("RotationX").InnerText, CultureInfo.InvariantCulture);
+				nodeConfig.rotation.y = System.Convert.ToSingle(node.SelectSingleNode("RotationY").InnerText, CultureInfo.InvariantCulture);
+				nodeConfig.rotation.z = System.Convert.ToSingle(node.SelectSingleNode("RotationZ").InnerText, CultureInfo.InvariantCulture);
 
 				config.pathRightConfigs.Add(nodeConfig);
 			}
@@ -415,17 +416,17 @@ public class RoadCreater : MonoBehaviour
 			// throws.
 			objectConfig.bIsActive = System.Convert.ToBoolean(node.SelectSingleNode("IsActive").InnerText);
 
-			objectConfig.position.x = System.Convert.ToSingle(node.SelectSingleNode("PositionX").InnerText);
-			objectConfig.position.y = System.Convert.ToSingle(node.SelectSingleNode("PositionY").InnerText);
-			objectConfig.position.z = System.Convert.ToSingle(node.SelectSingleNode("PositionZ").InnerText);
+			objectConfig.position.x = System.Convert.ToSingle(node.SelectSingleNode("PositionX").InnerText, CultureInfo.InvariantCulture);
+			objectConfig.position.y = System.Convert.ToSingle(node.SelectSingleNode("PositionY").InnerText, CultureInfo.InvariantCulture);
+			objectConfig.position.z = System.Convert.ToSingle(node.SelectSingleNode("PositionZ").InnerText, CultureInfo.InvariantCulture);
 
-			objectConfig.rotation.x = System.Convert.ToSingle(node.SelectSingleNode("RotationX").InnerText);
-			objectConfig.rotation.y = System.Convert.ToSingle(node.SelectSingleNode("RotationY").InnerText);
-			objectConfig.rotation.z = System.Convert.ToSingle(node.SelectSingleNode("RotationZ").InnerText);
+			objectConfig.rotation.x = System.Convert.ToSingle(node.SelectSingleNode("RotationX").InnerText, CultureInfo.InvariantCulture);
+			objectConfig.rotation.y = System.Convert.ToSingle(node.SelectSingleNode("RotationY").InnerText, CultureInfo.InvariantCulture);
+			objectConfig.rotation.z = System.Convert.ToSingle(node.SelectSingleNode("RotationZ").InnerText, CultureInfo.InvariantCulture);
 
-			objectConfig.scale.x = System.Convert.ToSingle(node.SelectSingleNode("ScaleX").InnerText);
-			objectConfig.scale.y = System.Convert.ToSingle(node.SelectSingleNode("ScaleY").InnerText);
-			objectConfig.scale.z = System.Convert.ToSingle(node.SelectSingleNode("ScaleZ").InnerText);
+			objectConfig.scale.x = System.Convert.ToSingle(node.SelectSingleNode("ScaleX").InnerText, CultureInfo.InvariantCulture);
+			objectConfig.scale.y = System.Convert.ToSingle(node.SelectSingleNode("ScaleY").InnerText, CultureInfo.InvariantCulture);
+			objectConfig.scale.z = System.Convert.ToSingle(node.SelectSingleNode("ScaleZ").InnerText, CultureInfo.InvariantCulture);
 
 			config.objectConfigs.Add(objectConfig);
 		}

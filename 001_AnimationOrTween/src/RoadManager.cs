@@ -821,7 +821,7 @@ public class RoadManager : MonoBehaviour
         int nIndexTemp = curString.LastIndexOf("*");
         if (nIndexTemp != -1)
         {
-            info.fSpeedupPercentage = Convert.ToSingle(curString.Substring(nIndexTemp + 1)) / 100.0f;
+            info.fSpeedupPercentage = Convert.ToSingle(curString.Substring(nIndexTemp + 1), System.Globalization.CultureInfo.InvariantCulture) / 100.0f;
             curString = curString.Substring(0, nIndexTemp);
         }
 
