@@ -109,7 +109,7 @@ public class RoadContentTests : IDisposable
 			Assert.True(run.Until(() => !bridge.activeSelf, 200), "the god buffer never ended");
 
 			int lives = M.CurLife;
-			Transform trap = Dynamic("MoveTrapHasAnimator/Trap").transform;
+			Transform trap = Dynamic("MoveTrapHasAnimator").transform.Find("Trap");
 			Assert.True(run.Until(() => trap.position.z - runner.position.z < 6), "no animated trap");
 			Assert.True(trap.GetComponent<Animator>().GetBool("Run"));
 			run.Swipe(200, 0);

@@ -20,9 +20,9 @@ public class MoveTrapHasAnimator : DynamicSprite
 
 	public void Alive()
 	{
+		gameObject.SetActive(true);
         if (null != m_Animator)
 			m_Animator.SetBool("Run", true);
-		gameObject.SetActive(true);
         m_bStartRun = true;
 	}
 
