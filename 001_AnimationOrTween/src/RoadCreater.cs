@@ -259,7 +259,7 @@ public class RoadCreater : MonoBehaviour
 	IEnumerator LoadRoadConfig(int iRoadID)
 	{
 		// A cache hit skips the read; concurrent loads of an uncached ID both parse, and the
-		// second Add with the same key throws.
+		// second one stores its equal copy.
 		if (m_RoadConfigs.ContainsKey(iRoadID))
 			yield break;
 
@@ -431,8 +431,8 @@ public class RoadCreater : MonoBehaviour
 			config.objectConfigs.Add(objectConfig);
 		}
 
-		// Added only after every section parsed, so a failure anywhere leaves the cache untouched.
-		m_RoadConfigs.Add(iRoadID, config);
+		// Stored only after every section parsed, so a failure anywhere leaves the cache untouched.
+		m_RoadConfigs[iRoadID] = config;
 	}
 	
 }
