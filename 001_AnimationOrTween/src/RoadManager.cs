@@ -53,8 +53,8 @@ public class RoadManager : MonoBehaviour
     private RoadState m_eCurState = RoadState.Base;
     private string m_strCurRoadConfigName = string.Empty;
     /// <summary>
-    /// Points straight into the cached config lists, so template expansion in GenerateNewRoadInfo
-    /// edits the cached list and persists into later games of the same mission.
+    /// Points into the cached config lists until a template expands, which GenerateNewRoadInfo
+    /// does in a copy; a Loop goes back to its cached list when it wraps.
     /// </summary>
     private List<string>        m_CurRoadConfig         = null;
     private int                 m_iNewRoadIndex         = 0;
@@ -99,8 +99,7 @@ public class RoadManager : MonoBehaviour
     public void EndAGame()
     {
         RoadCreater.Instance().RoadLoadCompletedEvent -= OnRoadLoaded;
-        // StopCoroutine by name only stops coroutines started by name; LoadNewRoads starts it from
-        // an IEnumerator.
+        // LoadNewRoads starts the coroutine by name, so this stops the loads still waiting.
         StopCoroutine ("LoadNewRoadsCoroutine");
         m_eCurState = RoadState.Base;
         m_strCurRoadConfigName = string.Empty;
@@ -236,7 +235,7 @@ public class RoadManager : MonoBehaviour
 
     public void LoadNewRoads(uint nNewRoadsNumber)
     {
-        StartCoroutine(LoadNewRoadsCoroutine(nNewRoadsNumber));
+        StartCoroutine("LoadNewRoadsCoroutine", nNewRoadsNumber);
     }
 
     /// <summary>
@@ -375,9 +374,9 @@ public class RoadManager : MonoBehaviour
     {
         GenerateNewRoadInfo();
 
-        // Count can never be negative, so this check never fires; the list is also unchanged when
-        // GenerateNewRoadInfo returns early.
-        if(m_Roads.Count < 0)
+        // The list is unchanged when GenerateNewRoadInfo returns early, so its last segment has
+        // its object already.
+        if(m_Roads.Count <= 0 || m_Roads[m_Roads.Count - 1].RoadObj != null)
         {
             Debug.LogError("Error occured when load a new road!");
             return;
@@ -795,8 +794,10 @@ public class RoadManager : MonoBehaviour
             }
             List<string> templateConfig = m_RoadTemplates[curString];
 
-            // The template entry is replaced in place by its full list, so following calls walk
-            // through the template elements in order.
+            // The template entry is replaced by its full list in this game's copy of the sequence,
+            // so following calls walk through the template elements in order and the cached
+            // entry keeps its alternatives.
+            m_CurRoadConfig = new List<string>(m_CurRoadConfig);
             m_CurRoadConfig.RemoveAt(m_iNewRoadIndex);
             m_CurRoadConfig.InsertRange(m_iNewRoadIndex, templateConfig);
             
@@ -850,7 +851,11 @@ public class RoadManager : MonoBehaviour
         // entry or a skip call replaces them.
         if(m_eCurState == RoadState.Loop)
         {
-            if(m_iNewRoadIndex >= m_CurRoadConfig.Count) m_iNewRoadIndex = 0;
+            if(m_iNewRoadIndex >= m_CurRoadConfig.Count)
+            {
+                m_iNewRoadIndex = 0;
+                m_CurRoadConfig = m_RoadGenerateConfig[m_iMissionID].LoopConfigs[m_strCurRoadConfigName].IDs;
+            }
         }
     }
     
